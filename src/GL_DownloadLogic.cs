@@ -1,0 +1,62 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.Networking;
+using System.Collections;
+
+
+public class GL_DownloadLogic
+{
+    public string _filePath;
+    private FileInfo _file;
+
+    public void Init(string path)
+    {
+        _filePath = Application.persistentDataPath + "/" + path;
+    }
+
+    public void DownloadVideo(string path)
+    {
+        string url = path;
+        string saveFile = _filePath;
+        _file = new FileInfo(saveFile);
+        Singleton.Instance.m_SmallAdMgr.StartCoroutine(DownFile(url));
+    }
+
+    private IEnumerator DownFile(string url)
+    {
+        using (UnityWebRequest www = UnityWebRequest.Get(url))
+        {
+            yield return www.SendWebRequest();
+
+            if (www.isNetworkError || www.isHttpError)
+            {
+                Debug.Log(www.error);
+            }
+            else
+            {
+                Debug.LogError("~~~广告视频下载成功");
+                byte[] bytes = www.downloadHandler.data;
+                CreatFile(bytes);
+                Singleton.Instance.m_SmallAdMgr.m_WindowAD.VideoDownloadSuccessful();
+            }
+        }
+    }
+
+    private void CreatFile(byte[] bytes)
+    {
+        FileStream stream = _file.Create();
+        stream.Write(bytes, 0, bytes.Length);
+        stream.Close();
+        stream.Dispose();
+    }
+
+    public bool IsFileExist()
+    {
+
+        bool isExist = File.Exists(_filePath);
+        if (isExist)
+            return true;
+        else
+            return false;
+    }
+}
