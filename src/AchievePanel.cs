@@ -66,7 +66,7 @@ public class AchievePanel : PanelBase<AchievePanel> {
       replaceAnimator.enabled = false;
       replaceAnimator.enabled = true;
       replaceAnimator.Play (0);
-      var fx = Reses.Instantiate ("effect/Prefabs/eff_replace_jiangpai");
+      GameObject fx = Reses.Instantiate ("effect/Prefabs/eff_replace_jiangpai");
       fx.transform.SetParent (icon.transform, false);
 
       this.Invoke (0.25f, UpdateUI);

@@ -4,6 +4,12 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
+public enum BoxType
+{
+    Mail,
+    OnLine,
+}
+
 public class BoxPanel : PanelBase<BoxPanel>
 {
 
@@ -40,12 +46,12 @@ public class BoxPanel : PanelBase<BoxPanel>
         switch (type)
         {
             case BoxType.Mail:
-                spBox.skeletonDataAsset = Reses.Load("Spine/sp_theme_gift02_SkeletonData") as SkeletonDataAsset;
+                spBox.skeletonDataAsset = (SkeletonDataAsset)Reses.Load("Spine/sp_theme_gift02_SkeletonData");
                 spBox.Initialize(true);
                 boxDesc.text = Reses.LocalString("IDS_OpenBoxDesc1");
                 break;
             case BoxType.OnLine:
-                spBox.skeletonDataAsset = Reses.Load("Spine/sp_theme_gift_SkeletonData") as SkeletonDataAsset;
+                spBox.skeletonDataAsset = (SkeletonDataAsset)Reses.Load("Spine/sp_theme_gift_SkeletonData");
                 spBox.Initialize(true);
                 boxDesc.text = Reses.LocalString("IDS_OpenBoxDesc");
                 break;
@@ -81,7 +87,7 @@ public class BoxPanel : PanelBase<BoxPanel>
             case AdEvent.CompletedClosed:
                 Caches.info.ClearTemps();
                 boxInfo.SetActive(false);
-                colseBtn.image.overrideSprite = Reses.Load("UI/btn_zhuye") as Sprite;
+                colseBtn.image.overrideSprite = (Sprite)Reses.Load("UI/btn_zhuye");
                 spBox.transform.localPosition = new Vector3(0, -700, 0);
                 this.Invoke(0.75f, ()=> {
                     spBox.AnimationState.ClearTracks();
@@ -99,7 +105,7 @@ public class BoxPanel : PanelBase<BoxPanel>
                             var level = Items.GetItem(boxSettle.drops[index * 2]).Level;
                             var frag = Instantiate(fragTemplet);
                             frag.transform.SetParent(fragTemplet.transform.parent, false);
-                            frag.overrideSprite = level.Fragment.Icon as Sprite;
+                            frag.overrideSprite = (Sprite)level.Fragment.Icon;
                             frag.gameObject.SetActive(true);
                             frag.transform.localPosition = spBox.transform.localPosition + new Vector3(0, 120, 0);
                             frag.transform.localScale = Vector3.zero;

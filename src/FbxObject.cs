@@ -122,7 +122,7 @@ public class FbxObject
             ball.Rigid = rigidbody;
 
             //create trail line
-            Transform lineObj = Reses.Instantiate("UI/Prefabs/DrawLine") as Transform;
+            Transform lineObj = (Transform)Reses.Instantiate("UI/Prefabs/DrawLine");
             lineObj.localScale *= sphereCollider.radius / 0.5f;
             lineObj.SetParent(path, false);
             lineObj.gameObject.SetActive(false);

@@ -24,7 +24,7 @@ public class GL_WindowAD {
 
     public void GetFetchAd()
     {
-        if(Gutil.IsInternet())
+        if(Network.IsInternet())
         {
             FetchAD();
         }
@@ -32,7 +32,7 @@ public class GL_WindowAD {
 
     public bool IsLoaclAD(ref WA_CB_Offer info)
     {
-        if(Gutil.IsInternet())
+        if(Network.IsInternet())
         {
             if(_networkADInof != null)
             {
@@ -49,7 +49,7 @@ public class GL_WindowAD {
     {
         WA_Impression info = new WA_Impression();
         info.offer_id = _curADInfo.offer_id;
-        info.impression_time = TimeUtil.GetNowTimeSecontFrom1970().ToString();
+        info.impression_time = TimeUtils.ToTimeStamp(System.DateTime.Now).ToString();
         ReportImpression(info);
     }
 
@@ -57,7 +57,7 @@ public class GL_WindowAD {
     {
         WA_Click info = new WA_Click();
         info.offer_id = _curADInfo.offer_id;
-        info.click_time = TimeUtil.GetNowTimeSecontFrom1970().ToString();
+        info.click_time = TimeUtils.ToTimeStamp(System.DateTime.Now).ToString();
         ReportClick(info);
     }
 

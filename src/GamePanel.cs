@@ -86,8 +86,8 @@ public class GamePanel : PanelBase<GamePanel>
     {
         theLevel = level;
         homeBtn.gameObject.SetActive(Caches.info.ArchLevels.Contains(Levels.NewbieLevel));
-        bgImage.overrideSprite = level.Theme.SceneBg as Sprite;
-        partImage.overrideSprite = level.Theme.ScenePart as Sprite;
+        bgImage.overrideSprite = (Sprite)level.Theme.SceneBg;
+        partImage.overrideSprite = (Sprite)level.Theme.ScenePart;
         levelText.text = level.Title;
         isHelped = false;
         readySkipTick = 0;
@@ -129,7 +129,7 @@ public class GamePanel : PanelBase<GamePanel>
         {
             if (theLevel == null || id != theLevel.Id || GameControl.Instance.GameState != GameState.Start)
                 return;
-            boxBtn.gameObject.SetActive(boxSettle != null && boxSettle.type != SettleType.None);
+            boxBtn.gameObject.SetActive(boxSettle != null && boxSettle.type != DropType.None);
             if (boxBtn.gameObject.activeSelf)
                 boxBtn.GetComponent<Animator>().Play("buttonbox_appear");
         });
@@ -303,7 +303,7 @@ public class GamePanel : PanelBase<GamePanel>
                 {
                     readyShowHelpLight = -1;
                     var box = fbx.ball.Cube.transform.GetChild(UnityEngine.Random.Range(0, num));
-                    var effect = Reses.Instantiate("effect/Prefabs/eff_Tips") as Transform;
+                    var effect = (Transform)Reses.Instantiate("effect/Prefabs/eff_Tips");
                     effect.localScale = Vector3.one * fbx.ball.GetComponent<SphereCollider>().radius / 0.5f;
                     effect.name = "eff_Tips";
                     effect.SetParent(box, false);

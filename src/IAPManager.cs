@@ -101,3 +101,88 @@ public class IapId
         return ToString().GetHashCode();
     }
 }
+
+public class IAPManager : Mono_Singleton_DontDestroyOnLoad<IAPManager>, IStoreListener
+{
+    public event Action<IapId> OnIapPurchased;
+
+    IStoreController storeController;
+
+    public void InitializePurchasing()
+    {
+        if (storeController != null) return;
+
+        var builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
+        foreach (IapId iapId in IapIds.All)
+        {
+            builder.AddProduct(iapId, ProductType.NonConsumable);
+        }
+        UnityPurchasing.Initialize(this, builder);
+    }
+
+    public Product GetProduct(string id)
+    {
+        return storeController != null ? storeController.products.WithID(id) : null;
+    }
+
+    public bool CheckIsSubcripted(IapId iapId)
+    {
+        Product p = GetProduct(iapId);
+        return p != null && p.hasReceipt;
+    }
+
+    public void BuyProductID(IapId iapId)
+    {
+        Product p = GetProduct(iapId);
+        if (p == null)
+        {
+            Debug.Log("BuyProductID: FAIL. Not initialized or no product: " + iapId);
+            return;
+        }
+        Debug.Log("BuyProductID: " + iapId);
+        storeController.InitiatePurchase(p);
+    }
+
+    public void RestorePurchases()
+    {
+        if (storeController == null) return;
+
+        foreach (Product p in storeController.products.all)
+        {
+            if (p.hasReceipt)
+            {
+                Caches.info.IApPurchases.AddOnly(p.definition.id);
+                OnIapPurchased?.Invoke(p.definition.id);
+            }
+        }
+        Caches.Save();
+    }
+
+    public void OnInitialized(IStoreController controller, IExtensionProvider extensions)
+    {
+        Debug.Log("IAP OnInitialized");
+        storeController = controller;
+    }
+
+    public void OnInitializeFailed(InitializationFailureReason error)
+    {
+        Debug.Log("IAP OnInitializeFailed: " + error);
+    }
+
+    public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
+    {
+        Product p = e.purchasedProduct;
+        IapId iapId = p.definition.id;
+        Debug.Log("IAP ProcessPurchase: " + iapId);
+        Caches.info.IApPurchases.AddOnly(iapId);
+        Caches.Save();
+        AdsManager.LogPurchase(iapId, p.definition.type.ToString(), (float)p.metadata.localizedPrice, p.metadata.isoCurrencyCode);
+        OnIapPurchased?.Invoke(iapId);
+        return PurchaseProcessingResult.Complete;
+    }
+
+    public void OnPurchaseFailed(Product product, PurchaseFailureReason reason)
+    {
+        Debug.Log("IAP OnPurchaseFailed: " + product.definition.id + " " + reason);
+    }
+}

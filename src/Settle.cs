@@ -2,6 +2,13 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
+public enum DropType
+{
+    None,
+    Fixed,
+    Random,
+}
+
 public class Settle
 {
     public bool isFirstPlay;
