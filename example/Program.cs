@@ -33,7 +33,7 @@ static class Program
         var control = new GameObject("GameControl");
         control.AddComponent<AudioManager>().uiAudio = control.AddComponent<AudioSource>();
         control.AddComponent<GameControl>();
-        Run(1);
+        Run(2);
 
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -71,7 +71,8 @@ static class Program
         var t = canvas;
         foreach (var part in path.Split('/'))
         {
-            t = part.StartsWith("#") ? t.GetChild(int.Parse(part.Substring(1))) : t.Find(part);
+            t = part.StartsWith("#") ? t.GetChild(int.Parse(part.Substring(1)))
+                : t.Cast<Transform>().FirstOrDefault(c => c.name == part || c.name == part + "(Clone)");
             if (t == null) throw new ArgumentException("nothing at " + path);
         }
         var button = t.GetComponent<Button>();
@@ -124,7 +125,7 @@ static class Program
             if (t.GetComponent<Text>() is Text text) what.Append(" \"" + text.text + "\"");
             if (t.GetComponent<Image>()?.overrideSprite is Sprite sprite) what.Append(" [" + sprite.name + "]");
             if (t.GetComponent<Button>() is Button button) what.Append(button.enabled ? " (button)" : " (button, off)");
-            foreach (var script in t.GetComponents<MonoBehaviour>().Where(c => c.GetType().Assembly == typeof(GameControl).Assembly)) what.Append(" <" + script.GetType().Name + ">");
+            foreach (var script in t.GetComponents<MonoBehaviour>().Where(c => c.GetType().Assembly == typeof(GameControl).Assembly && !(c is Graphic))) what.Append(" <" + script.GetType().Name + ">");
             if (what.Length > 0) Console.WriteLine("  " + path + ":" + what);
             Print(t, path + "/");
         }

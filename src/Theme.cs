@@ -159,8 +159,8 @@ public static class Themes
 
         foreach (var item in new ConfigReader("sort"))
         {
-            var levelId = item["id"];
-            var themeId = item["theme"];
+            int levelId = item["id"];
+            int themeId = item["theme"];
 
             var level = Levels.GetLevel(levelId);
             var theme = GetTheme(themeId);
