@@ -259,7 +259,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Breadth first; a node carrying a script of the game's own binds its own subtree.</summary>
+        /// <summary>Breadth first; a node whose own script has fields to bind binds its own subtree.</summary>
         static GameObject Descendant(GameObject go, string name)
         {
             var queue = new Queue<Transform>(go.transform.children);
@@ -267,7 +267,7 @@ namespace UnityEngine
             {
                 var t = queue.Dequeue();
                 if (t.name == name) return t.go;
-                if (t.go.components.Any(c => c is MonoBehaviour && c.GetType().Assembly != typeof(Object).Assembly)) continue;
+                if (t.go.components.Any(c => c.GetType().Assembly != typeof(Object).Assembly && Cloner.SerializedFields(c.GetType()).Any(f => IsBindable(f.FieldType)))) continue;
                 foreach (var child in t.children) queue.Enqueue(child);
             }
             return null;
