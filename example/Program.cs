@@ -123,9 +123,12 @@ static class Program
             var path = prefix + (same ? "#" + i : t.name);
             var what = new StringBuilder();
             if (t.GetComponent<Text>() is Text text) what.Append(" \"" + text.text + "\"");
-            if (t.GetComponent<Image>()?.overrideSprite is Sprite sprite) what.Append(" [" + sprite.name + "]");
+            if (t.GetComponent<Image>() is Image image) what.Append(" [" + image.overrideSprite?.name + "]");
             if (t.GetComponent<Button>() is Button button) what.Append(button.enabled ? " (button)" : " (button, off)");
             foreach (var script in t.GetComponents<MonoBehaviour>().Where(c => c.GetType().Assembly == typeof(GameControl).Assembly && !(c is Graphic))) what.Append(" <" + script.GetType().Name + ">");
+            var angle = t.localEulerAngles.z > 180 ? t.localEulerAngles.z - 360 : t.localEulerAngles.z;
+            if (what.Length > 0 && Math.Abs(angle) >= 0.01) what.AppendFormat(" rot {0:0.##}", angle);
+            if (what.Length > 0 && t.localScale.x != 1) what.AppendFormat(" scale {0:0.###}", t.localScale.x);
             if (what.Length > 0) Console.WriteLine("  " + path + ":" + what);
             Print(t, path + "/");
         }

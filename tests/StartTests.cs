@@ -28,7 +28,7 @@ public class StartTests
 
         var screen = HostRun.LastScreen(host.Run("screen"));
         Assert.Contains("progInfo/currLv: \"2\"", screen);
-        Assert.Contains("homeBtn: (button)", screen);
+        Assert.Contains("homeBtn: [] (button)", screen);
 
         File.WriteAllText(host.PrefsFile, "{not json");
         var output = host.Run("screen");
