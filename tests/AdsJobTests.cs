@@ -75,3 +75,29 @@ public class AdsJobTests
         Assert.Contains("== BannerPanel", s[3]);
     }
 }
+
+/// <summary>Issue 4: the SDK calls the game makes outside any button.</summary>
+[Collection("game")]
+public class AdsSdkTests
+{
+    [Fact]
+    public void VibrateAndTheDeviceIdReachTheSdk()
+    {
+        Game.Fresh();
+        var printed = new System.IO.StringWriter();
+        var console = System.Console.Out;
+        System.Console.SetOut(printed);
+        try
+        {
+            AdsManager.CallSystemVibrate();
+            var id = AdsManager.OpenUuid();
+            Assert.NotEmpty(id);
+            Assert.Equal(id, AdsManager.OpenUuid());
+        }
+        finally
+        {
+            System.Console.SetOut(console);
+        }
+        Assert.Contains("GGame: runShake", printed.ToString());
+    }
+}

@@ -101,4 +101,21 @@ public class HomeJobTests
         Assert.Contains(1, host.Cache.GetProperty("Achievements").EnumerateArray().Select(e => e.GetInt32()));
         Assert.Contains("== TipsPanel", s[4]);
     }
+
+    [Fact]
+    public void TheOfflineBoxOpensThroughAnAdThenCountsDownAndTheVipDotShowsOnce()
+    {
+        var host = new HostRun("{\"CurrLevel\":2,\"ArchLevels\":[1],\"SaveFragment\":[1001,1]}");
+        var output = host.Run("click GamePanel/homeBtn;screen;click HomePanel/boxBtn;click BoxPanel/boxInfo/boxBtn;click AdsPanel/completedBtn;click AdsPanel/closedBtn;"
+            + "wait 4;screen;click HomePanel/boxBtn;screen;click HomePanel/vipBtn;click NoAdsPanel/closeBtn;screen");
+        var s = output.Split("> screen");
+        Assert.DoesNotContain("boxTimer", s[1]);
+        Assert.Contains("vipBtn/vipNew: []", s[1]);
+        Assert.DoesNotContain("== BoxPanel", s[2]);
+        Assert.Matches("boxBtn/timerBg/boxTimer: \"(30:00|29:[0-5][0-9])\"", s[2]);
+        Assert.Contains("root/content: \"No gift box now. Come back later!\"", s[3]);
+        Assert.DoesNotContain("vipNew", s[4]);
+        Assert.Equal(2, host.Cache.GetProperty("Fragments").GetProperty("1001").GetInt32());
+        Assert.Equal(1, host.Cache.GetProperty("LastBoxTime").GetArrayLength());
+    }
 }
