@@ -9,7 +9,7 @@ public class GameCenterManager
 
     public static GameCenterManager GetInstance() => instance;
 
-    public int BestScore(string board) => best.TryGetValue(board, out var score) ? score : 0;
+    int BestScore(string board) => best.TryGetValue(board, out var score) ? score : 0;
 
     public void ReportScore(string board, int score)
     {
