@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.Video;
 
 static class Program
 {
@@ -124,6 +125,7 @@ static class Program
             var what = new StringBuilder();
             if (t.GetComponent<Text>() is Text text) what.Append(" \"" + text.text + "\"");
             if (t.GetComponent<Image>() is Image image) what.Append(" [" + image.overrideSprite?.name + "]");
+            if (t.GetComponent<VideoPlayer>() is VideoPlayer video && video.isPlaying) what.Append(" (video " + video.url + ")");
             if (t.GetComponent<Button>() is Button button) what.Append(button.enabled ? " (button)" : " (button, off)");
             foreach (var script in t.GetComponents<MonoBehaviour>().Where(c => c.GetType().Assembly == typeof(GameControl).Assembly && !(c is Graphic))) what.Append(" <" + script.GetType().Name + ">");
             var angle = t.localEulerAngles.z > 180 ? t.localEulerAngles.z - 360 : t.localEulerAngles.z;

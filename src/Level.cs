@@ -116,7 +116,7 @@ public static class Levels
     }
 
     /// <summary>
-    /// 第一个可以玩的普通关卡，都已完成时为最后一关
+    /// 第一个可以玩的普通关卡，都已完成时为主题已解锁的最后一关
     /// </summary>
     public static int NextNormal()
     {
@@ -124,7 +124,11 @@ public static class Levels
         {
             if (level.IsOpened) return level.Id;
         }
-        return Normals.Count > 0 ? Normals.Back().Id : 0;
+        for (int i = Normals.Count - 1; i >= 0; i--)
+        {
+            if (Normals[i].Theme != null && Normals[i].Theme.IsUnlocked) return Normals[i].Id;
+        }
+        return 0;
     }
 
     public static void Load()

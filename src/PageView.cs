@@ -52,6 +52,8 @@ public class PageView : MonoBehaviour
 
     void Update()
     {
+        if (!GetComponentInParent<PanelBase>().IsRunning)
+            return;
         if (Input.GetMouseButtonDown(0))
         {
             touchStart = Input.mousePosition;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.Video;
 
 public class Singleton
 {
@@ -63,7 +64,12 @@ public class GL_SmallAdManager : MonoBehaviour
         var ad = new GameObject("SmallAd");
         ad.transform.SetParent(parent.transform, false);
         var button = ad.AddComponent<Button>();
-        button.image.sprite = new Sprite { name = isLocal ? offer.offer_name : offer.creative_url };
+        if (!isLocal)
+        {
+            var video = ad.AddComponent<VideoPlayer>();
+            video.url = offer.creative_url;
+            video.Play();
+        }
         button.onClick.AddListener(() =>
         {
             m_WindowAD.ClickUrl();

@@ -49,7 +49,7 @@ public class DataRuleTests
     }
 
     [Fact]
-    public void NextNormalIsTheFirstOpenedNormalLevel()
+    public void NextNormalIsTheFirstOpenedNormalLevelElseTheLastOfAnUnlockedTheme()
     {
         var info = Game.Fresh();
         Assert.Equal(1, Levels.NextNormal());
@@ -61,6 +61,10 @@ public class DataRuleTests
         Assert.False(Levels.GetLevel(101).IsOpened);
         info.UnlockedLevels.Add(101);
         Assert.True(Levels.GetLevel(101).IsOpened);
+        info.ArchLevels.AddRange(Enumerable.Range(9, 22));
+        Assert.Equal(30, Levels.NextNormal());
+        info.IApPurchases.Add("bigtheme1");
+        Assert.Equal(31, Levels.NextNormal());
     }
 
     [Fact]

@@ -7,11 +7,11 @@ public class HomeJobTests
     const string Cards = "  pageView/content/";
 
     [Fact]
-    public void HomeShowsACardPerThemeTiltsThemByDistanceAndPagesWithADrag()
+    public void HomeShowsACardPerThemeTiltsThemByDistanceAndPagesWithADragOnHomeOnly()
     {
         var host = new HostRun("{\"CurrLevel\":2,\"ArchLevels\":[1]}");
         host.Env["UNITY_OFFLINE"] = "1";
-        var output = host.Run("click GamePanel/homeBtn;wait 0.1;screen;drag -300 0;wait 0.1;screen;click HomePanel/pageView/content/#1;screen;click HomePanel/pageView/content/#0;screen");
+        var output = host.Run("click GamePanel/homeBtn;click HomePanel/achBtn;drag -300 0;click AchievePanel/backBtn;wait 0.1;screen;drag -300 0;wait 0.1;screen;click HomePanel/pageView/content/#1;screen;click HomePanel/pageView/content/#0;screen");
         var screens = output.Split("> screen");
         Assert.Contains(Cards + "#0/card/title: \"Fruits\"", screens[1]);
         Assert.Contains(Cards + "#0/card/proInfo/proNum: \"1/20\"", screens[1]);
@@ -33,8 +33,8 @@ public class HomeJobTests
     {
         var host = new HostRun("{\"CurrLevel\":3,\"ArchLevels\":[1,2],\"SaveFragment\":[1001,1]}");
         host.Env["UNITY_OFFLINE"] = "1";
-        var output = host.Run("click GamePanel/homeBtn;click HomePanel/pageView/content/#0;screen;click HandBookPanel/tabContent/tab2;screen;"
-            + "click HandBookPanel/table/content/#5;wait 1;screen;wait 1.5;screen;click HandBookPanel/table/content/#0;screen;click ReplayPanel/replayBtn;screen");
+        var output = host.Run("click GamePanel/homeBtn;click HomePanel/pageView/content/#0;screen;click HandBookPanel/table/content/#12;click HandBookPanel/tabContent/tab2;screen;"
+            + "click HandBookPanel/table/content/#5/lvInfo;wait 1;screen;wait 1.5;screen;click HandBookPanel/table/content/#0/lvInfo;screen;click ReplayPanel/replayBtn;screen");
         var s = output.Split("> screen");
         const string cell = "  table/content/";
         Assert.Contains(cell + "#0/lvInfo/title: \"Apple\"", s[1]);
@@ -43,6 +43,7 @@ public class HomeJobTests
         Assert.Contains(cell + "#5/lvInfo/fragInfo/fragNum: \"1/3\"", s[1]);
         Assert.Contains(cell + "#11/payInfo/payTitle: \"Fruit Pack\"", s[1]);
         Assert.DoesNotContain(cell + "#12/", s[1]);
+        Assert.Contains("not clickable: HandBookPanel/table/content/#12", s[1]);
         Assert.Contains(cell + "#14/lvInfo/title: \"Kite\"", s[1]);
         Assert.Contains("  themeNum: \"2/20\"", s[2]);
         Assert.Contains("root/content: \"A secret picture is hidden here!\"", s[3]);
@@ -73,7 +74,7 @@ public class HomeJobTests
     {
         var host = new HostRun("{\"CurrLevel\":3,\"ArchLevels\":[1,2]}");
         host.Env["UNITY_OFFLINE"] = "1";
-        var output = host.Run("click GamePanel/homeBtn;click HomePanel/pageView/content/#0;click HandBookPanel/table/content/#2;"
+        var output = host.Run("click GamePanel/homeBtn;click HomePanel/pageView/content/#0;click HandBookPanel/table/content/#2/lvInfo;"
             + "click GamePanel/homeBtn;screen;click HandBookPanel/backBtn;screen");
         var s = output.Split("> screen");
         var book = s[1].Substring(s[1].IndexOf("== HandBookPanel"));

@@ -25,6 +25,7 @@ public class PlayJobTests
         Assert.Contains("level 1 Finished: ball (2.9, 0.0, 2.0), boxes left 0, marks 27", s[2]);
         Assert.Contains("firstDropInfo/firstRewardBtn: [] (button)", s[2]);
         Assert.Contains("== HandBookPanel", s[3]);
+        Assert.DoesNotContain("  backBtn", s[3]);
         Assert.DoesNotContain("== SettlePanel", s[3]);
         Assert.Equal(new[] { 1001, 1 }, Frags(host));
     }
@@ -73,7 +74,7 @@ public class PlayJobTests
     public void AReplayedLevelDropsAStartedFragmentTakenThroughTheAd()
     {
         var host = new HostRun("{\"CurrLevel\":4,\"ArchLevels\":[1,2,3],\"SaveFragment\":[1001,1],\"IsFreeReceived\":true}");
-        var s = host.Run("click GamePanel/homeBtn;click HomePanel/pageView/content/#0;click HandBookPanel/table/content/#0;click ReplayPanel/replayBtn;"
+        var s = host.Run("click GamePanel/homeBtn;click HomePanel/pageView/content/#0;click HandBookPanel/table/content/#0/lvInfo;click ReplayPanel/replayBtn;"
             + Play + "screen;click SettlePanel/dropInfo/rewardInfo/rewardBtn;click AdsPanel/completedBtn;click AdsPanel/closedBtn;wait 2.5;screen").Split("> screen");
         Assert.Contains("dropInfo/fragBg/fragNum: \"1/3\"", s[1]);
         Assert.Contains("dropInfo/skipBtn/skipTxt: \"No thanks\"", s[1]);

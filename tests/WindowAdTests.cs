@@ -61,15 +61,15 @@ public class WindowAdTests
         host.Env["UNITY_URL_MAP"] = server.UrlMap;
 
         var first = host.Run("screen");
-        Assert.Contains("miniAds/SmallAd: [Mr.Cannon] (button)", HostRun.LastScreen(first));
+        Assert.Contains("miniAds/SmallAd: [] (button)", HostRun.LastScreen(first));
         Assert.True(server.WaitFor("creative 7"));
         Assert.True(File.Exists(Path.Combine(host.DataDir, "ad_video.mp4")));
 
         var second = host.Run("screen;click GamePanel/miniAds/SmallAd;wait 0.1");
-        Assert.Contains("miniAds/SmallAd: [" + Path.Combine(host.DataDir, "ad_video.mp4") + "] (button)", HostRun.LastScreen(second));
+        Assert.Contains("miniAds/SmallAd: [] (video " + Path.Combine(host.DataDir, "ad_video.mp4") + ") (button)", HostRun.LastScreen(second));
         Assert.Contains("OpenURL: https://promo.example/click?o=7", second);
-        Assert.True(server.WaitFor("click offer=7 package=com.example.game"));
-        Assert.Contains("impression offer=7 package=com.example.game", server.Output);
+        Assert.True(server.WaitFor("click offer=7 package=com.example.game type=application/json"));
+        Assert.Contains("impression offer=7 package=com.example.game type=application/json", server.Output);
         Assert.Equal(1, server.Output.Split("creative 7").Length - 1);
     }
 
@@ -81,13 +81,13 @@ public class WindowAdTests
         host.Env["UNITY_URL_MAP"] = server.UrlMap;
         var output = host.Run("screen", "--bundle com.example.unknown");
         Assert.Contains("AD Pull Abnormal:  unknown package", output);
-        Assert.Contains("miniAds/SmallAd: [Mr.Cannon]", HostRun.LastScreen(output));
+        Assert.Contains("miniAds/SmallAd: [] (button)", HostRun.LastScreen(output));
 
         var reported = server.Output.Length;
         var offline = new HostRun(Level29Done);
         offline.Env["UNITY_URL_MAP"] = server.UrlMap;
         offline.Env["UNITY_OFFLINE"] = "1";
-        Assert.Contains("miniAds/SmallAd: [Mr.Cannon]", HostRun.LastScreen(offline.Run("screen;click GamePanel/miniAds/SmallAd")));
+        Assert.Contains("miniAds/SmallAd: [] (button)", HostRun.LastScreen(offline.Run("screen;click GamePanel/miniAds/SmallAd")));
         Thread.Sleep(300);
         Assert.Equal(reported, server.Output.Length);
     }

@@ -1,5 +1,6 @@
 // Stand-in for Unity's built-in components (UnityEngine): camera, renderers, colliders and
-// trigger checks, rigidbody, animator, audio. Nothing is drawn or simulated beyond what is here.
+// trigger checks, rigidbody, animator, audio, and UnityEngine.Video's player. Nothing is drawn
+// or simulated beyond what is here.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -161,5 +162,15 @@ namespace UnityEngine
     public static class LayerMask
     {
         public static int NameToLayer(string layerName) => layerName == "UI" ? 5 : layerName == "Default" ? 0 : -1;
+    }
+}
+
+namespace UnityEngine.Video
+{
+    public class VideoPlayer : Behaviour
+    {
+        public string url { get; set; }
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = true; }
     }
 }

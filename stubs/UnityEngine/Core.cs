@@ -101,6 +101,15 @@ namespace UnityEngine
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
+
+        public T GetComponentInParent<T>()
+        {
+            for (var t = transform; t != null; t = t.parent)
+            {
+                if (t.GetComponent<T>() is T found) return found;
+            }
+            return default;
+        }
     }
 
     public class Behaviour : Component

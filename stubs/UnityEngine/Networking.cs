@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Networking: UnityWebRequest over HttpClient. UNITY_URL_MAP="FROM=TO"
 // rewrites a URL prefix (it points the game's servers at this machine); UNITY_OFFLINE=1 fails every request.
 using System;
+using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
 
@@ -30,6 +31,7 @@ namespace UnityEngine.Networking
         readonly HttpRequestMessage message;
         System.Threading.Tasks.Task<HttpResponseMessage> task;
         bool finished;
+        readonly Dictionary<string, string> contentHeaders = new Dictionary<string, string>();
 
         public UploadHandlerRaw uploadHandler { get; set; }
         public DownloadHandlerBuffer downloadHandler { get; set; }
@@ -47,11 +49,19 @@ namespace UnityEngine.Networking
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() };
 
-        public void SetRequestHeader(string name, string value) => message.Headers.TryAddWithoutValidation(name, value);
+        /// <summary>A content header (Content-Type) goes on the body when it is sent, as .NET wants it.</summary>
+        public void SetRequestHeader(string name, string value)
+        {
+            if (!message.Headers.TryAddWithoutValidation(name, value)) contentHeaders[name] = value;
+        }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            if (uploadHandler != null) message.Content = new ByteArrayContent(uploadHandler.data);
+            if (uploadHandler != null)
+            {
+                message.Content = new ByteArrayContent(uploadHandler.data);
+                foreach (var header in contentHeaders) message.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
+            }
             if (Application.internetReachability != NetworkReachability.NotReachable) task = client.SendAsync(message);
             return new UnityWebRequestAsyncOperation { request = this };
         }
