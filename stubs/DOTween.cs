@@ -10,7 +10,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Linear, OutQuad, OutBack }
+    public enum Ease { OutQuad, OutBack }
 
     public abstract class Tween
     {
@@ -52,7 +52,6 @@ namespace DG.Tweening
 
         protected float Eased(float t) => ease switch
         {
-            Ease.Linear => t,
             Ease.OutBack => 1 + 2.70158f * (float)Math.Pow(t - 1, 3) + 1.70158f * (float)Math.Pow(t - 1, 2),
             _ => t * (2 - t),
         };

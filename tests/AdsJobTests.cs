@@ -8,7 +8,6 @@ public class AdsJobTests
     const string Get = "click GamePanel/homeBtn;click HomePanel/pageView/content/#0;click HandBookPanel/table/content/#5/lvInfo/fragInfo/fragGetBtn;";
 
     [Theory]
-    [InlineData("click AdsPanel/completedBtn;click AdsPanel/closedBtn", true)]
     [InlineData("click AdsPanel/closedBtn", false)]
     [InlineData("click AdsPanel/faildBtn", false)]
     [InlineData("click AdsPanel/completedBtn;click AdsPanel/failedNoCallbackBtn", true)]

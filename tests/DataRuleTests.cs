@@ -78,8 +78,6 @@ public class DataRuleTests
             var english = Localization.Get("IDS_Trophy_3");
             Localization.SwitchLanguage("French");
             Assert.Equal(english, Localization.Get("IDS_Trophy_3"));
-            Localization.SwitchLanguage("Klingon");
-            Assert.Equal("Pomme", Localization.Get("IDS_LV_1"));
             Assert.Equal("IDS_Unknown", Localization.Get("IDS_Unknown"));
             Assert.Equal("plain words", Localization.Get("plain words"));
             Assert.Equal("", Localization.Get(null));

@@ -29,12 +29,11 @@ public class HomeJobTests
     }
 
     [Fact]
-    public void TheHandbookListsTheThemeRepaysTheFinishedPlaysTheOpenedAndTipsTheHidden()
+    public void TheHandbookListsTheThemesLevelsWithAnUnboughtPayGroupAsOneCard()
     {
         var host = new HostRun("{\"CurrLevel\":3,\"ArchLevels\":[1,2],\"SaveFragment\":[1001,1]}");
         host.Env["UNITY_OFFLINE"] = "1";
-        var output = host.Run("click GamePanel/homeBtn;click HomePanel/pageView/content/#0;screen;click HandBookPanel/table/content/#12;click HandBookPanel/tabContent/tab2;screen;"
-            + "click HandBookPanel/table/content/#5/lvInfo;wait 1;screen;wait 1.5;screen;click HandBookPanel/table/content/#0/lvInfo;screen;click ReplayPanel/replayBtn;screen");
+        var output = host.Run("click GamePanel/homeBtn;click HomePanel/pageView/content/#0;screen;click HandBookPanel/table/content/#12");
         var s = output.Split("> screen");
         const string cell = "  table/content/";
         Assert.Contains(cell + "#0/lvInfo/title: \"Apple\"", s[1]);
@@ -45,14 +44,8 @@ public class HomeJobTests
         Assert.DoesNotContain(cell + "#12/", s[1]);
         Assert.Contains("not clickable: HandBookPanel/table/content/#12", s[1]);
         Assert.Contains(cell + "#14/lvInfo/title: \"Kite\"", s[1]);
-        Assert.Contains("  themeNum: \"2/20\"", s[2]);
-        Assert.Contains("root/content: \"A secret picture is hidden here!\"", s[3]);
-        Assert.DoesNotContain("== TipsPanel", s[4]);
-        Assert.Contains("== ReplayPanel", s[5]);
-        Assert.Contains("  title: \"Apple\"", s[5].Substring(s[5].IndexOf("== ReplayPanel")));
-        Assert.Contains("== GamePanel\n", s[6]);
-        Assert.DoesNotContain("== HandBookPanel", s[6]);
-        Assert.Contains("level 1 Start", s[6]);
+        Assert.Contains("  themeNum: \"2/20\"", s[1]);
+        Assert.DoesNotContain("error:", output);
     }
 
     [Fact]

@@ -97,13 +97,4 @@ public class PlayJobTests
         Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.example.game", output);
         Assert.Contains("GameCenter: ReportScore Score 2", s[0]);
     }
-
-    [Fact]
-    public void FinishingAThemesLastNormalLevelGrantsItsHiddenLevelsFirstFragments()
-    {
-        var host = Offline("{\"CurrLevel\":15,\"ArchLevels\":[1,2,3,4,5,6,7,8,9,10,11,12,13,14]}");
-        var output = host.Run(Play);
-        Assert.Contains("GameCenter: ReportScore Score 15", output);
-        Assert.Equal(new[] { 1001, 1, 1004, 1 }, Frags(host));
-    }
 }

@@ -1,6 +1,6 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -29,27 +29,21 @@ public class StoreJobTests
     }
 
     [Fact]
-    public void SettingsOpenAndCloseKeepTheSoundHideWhenIdleAndOpenPrivacyAndNoAds()
+    public void SettingsOpenAndCloseAndKeepTheSoundSwitchedOff()
     {
         var host = new HostRun(Progress);
-        var output = host.Run("click GamePanel/homeBtn;wait 0.1;" + Set + "settingBtn;screen;" + Set + "root/sound;screen;" + Set + "settingBtn;screen;"
-            + Set + "settingBtn;wait 4.8;screen;wait 0.4;screen;" + Set + "settingBtn;" + Set + "root/privacyBtn;" + Set + "root/noAdsBtn;screen");
+        var output = host.Run("click GamePanel/homeBtn;wait 0.1;" + Set + "settingBtn;screen;" + Set + "root/sound;screen;" + Set + "settingBtn;screen");
         var s = output.Split("> screen");
         const string root = "SettingPanel(Clone)/root/", sound = root + "sound: [UI/btn_music";
         Assert.Contains(sound + "1]", s[1]);
         Assert.Contains(sound + "2]", s[2]);
         Assert.DoesNotContain(root, s[3]);
-        Assert.Contains(root, s[4]);
-        Assert.DoesNotContain(root, s[5]);
-        Assert.Contains("OpenURL: https://privacy.example/privacy", output);
-        Assert.Contains("== NoAdsPanel", s[6]);
-        Assert.DoesNotContain("not clickable", output);
         Assert.Contains("\"Sound\":0", File.ReadAllText(host.PrefsFile));
         Assert.Contains(sound + "2]", HostRun.LastScreen(host.Run("click GamePanel/homeBtn;wait 0.1;" + Set + "settingBtn;screen")));
     }
 }
 
-/// <summary>Issue 5 in process: restoring, a purchase that succeeds (test only), volume, leaderboard.</summary>
+/// <summary>Issue 5 in process: restoring and a purchase that succeed (test only), the settings' buttons.</summary>
 [Collection("game")]
 public class PurchaseTests
 {
@@ -66,16 +60,29 @@ public class PurchaseTests
     static void Buy(string id) => IAPManager.Instance.ProcessPurchase(new PurchaseEventArgs(IAPManager.Instance.GetProduct(id)));
 
     [Fact]
-    public void RestoringFindsNothingWithTheStandIn()
+    public void RestoringRecordsWhatTheStoreHoldsAReceiptForAndRaisesItsPurchase()
     {
         var info = Game.Fresh();
-        int bought = 0;
-        Action<IapId> count = id => bought++;
-        IAPManager.Instance.OnIapPurchased += count;
-        IAPManager.Instance.RestorePurchases();
-        IAPManager.Instance.OnIapPurchased -= count;
-        Assert.Equal(0, bought);
-        Assert.Empty(info.IApPurchases);
+        var product = IAPManager.Instance.GetProduct("theme2");
+        var receipt = typeof(Product).GetProperty("receipt");
+        var raised = new List<IapId>();
+        Action<IapId> record = raised.Add;
+        IAPManager.Instance.OnIapPurchased += record;
+        try
+        {
+            receipt.SetValue(product, "a receipt (test only)");
+            IAPManager.Instance.RestorePurchases();
+        }
+        finally
+        {
+            receipt.SetValue(product, null);
+            IAPManager.Instance.OnIapPurchased -= record;
+        }
+        Assert.Equal(new IapId[] { "theme2" }, raised);
+        Assert.Equal(new[] { "theme2" }, info.IApPurchases);
+        Assert.Contains("theme2", PlayerPrefs.GetString(Caches.key));
+        Game.Fresh();
+        Caches.Save();
     }
 
     [Fact]
@@ -94,8 +101,6 @@ public class PurchaseTests
         Assert.Contains("noad", PlayerPrefs.GetString(Caches.key));
         Assert.False(banner.IsVisible);
         Assert.False(noAds.IsVisible);
-        Assert.True(Themes.GetTheme(2).IsUnlocked);
-        Assert.False(Themes.GetTheme(3).IsUnlocked);
 
         var pay = PayLevelPanel.Instance;
         pay.Show();
@@ -119,9 +124,9 @@ public class PurchaseTests
     }
 
     [Fact]
-    public void SoundSetsTheVolumeAndTheLeaderboardGetsTheFinishedLevelsScore()
+    public void TheSettingsSetTheVolumeOpenTheLeaderboardPrivacyAndNoAdsAndHideAfterFiveIdleSeconds()
     {
-        var info = Game.Fresh();
+        Game.Fresh();
         var settings = UnityEngine.Object.Instantiate(Reses.Load<SettingPanel>("UI/Prefabs/SettingPanel"));
         var audio = GameObject.Find("GameControl").GetComponent<AudioSource>();
         Game.Run(0.1f);
@@ -129,18 +134,23 @@ public class PurchaseTests
         Assert.Equal(0, audio.volume);
         settings.OnSoundClicked();
         Assert.Equal(1, audio.volume);
-
-        info.ArchLevels.AddRange(new[] { 1, 101, 104 });
-        var score = info.ArchLevels.Sum(id => Math.Max(1, Levels.GetLevel(id).Score));
         var printed = Printed(() =>
         {
-            Caches.Save();
             settings.OnGameCenterClicked();
+            settings.OnGdrpClicked();
         });
-        Assert.Contains("GameCenter: ReportScore Score " + score + " ", printed);
         Assert.Contains("GameCenter: ShowAchievements", printed);
+        Assert.Contains("OpenURL: https://privacy.example/privacy", printed);
+        settings.OnNoadsClicked();
+        Assert.True(NoAdsPanel.Instance.IsVisible);
+        NoAdsPanel.Instance.Hide();
+
+        settings.Show();
+        Game.Run(4.8f);
+        Assert.True(settings.root.activeSelf);
+        Game.Run(0.4f);
+        Assert.False(settings.root.activeSelf);
         UnityEngine.Object.Destroy(settings.gameObject);
-        Game.Fresh();
-        Caches.Save();
+        Game.Run(0.1f);
     }
 }

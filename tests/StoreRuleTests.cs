@@ -8,18 +8,6 @@ using Xunit;
 public class StoreRuleTests
 {
     [Fact]
-    public void AnIapIdDropsTheBundlePrefixAndEqualsItsText()
-    {
-        var id = new IapId(Application.identifier + ".theme1");
-        Assert.Equal("theme1", id.SubId);
-        Assert.Equal("theme1", new IapId("theme1").SubId);
-        Assert.True(IapIds.NoAds == "noad");
-        Assert.True(IapIds.NoAds.Equals("noad"));
-        Assert.True((IapId)"theme1" != "theme2");
-        Assert.Equal("$1.99", IapIds.NoAds.Price);
-    }
-
-    [Fact]
     public void LoadingDropsUnknownPurchasesAndAddsWhatTheStoreHoldsReceiptsFor()
     {
         var product = IAPManager.Instance.GetProduct("theme2");

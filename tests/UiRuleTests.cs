@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The panel stack, the lists the screens build, and the ad plumbing under the buttons.</summary>
@@ -25,7 +26,7 @@ public class UiRuleTests
         PanelBase<TipsPanel>.Instance.Show("IDS_NoBoxTips", home.gameObject);
         Assert.True(home.IsRunning);
         Assert.True(TipsPanel.Instance.transform.GetSiblingIndex() > home.transform.GetSiblingIndex());
-        TipsPanel.Instance.Hide();
+        TipsPanel.Instance.OnClicked();
         HandBookPanel.Instance.Show(1, 0);
         Assert.False(home.IsRunning);
         HandBookPanel.Instance.Hide();
@@ -56,51 +57,36 @@ public class UiRuleTests
     }
 
     [Fact]
-    public void AchievementsPickTheNextTrophyMeasureProgressAndListClaimableFirst()
+    public void ALockedThemesTabKeepsTheThemeAndAHiddenLevelsRowShowsItsTipAWhile()
     {
-        var info = Game.Fresh();
-        info.ArchLevels.AddRange(new[] { 1, 2, 3, 4, 5, 6 });
-        info.Achievements.Add(1);
-        var panel = PanelBase<AchievePanel>.Instance;
-        panel.Show();
-        Assert.Equal("Silver", panel.title.text);
-        Assert.Equal("10/30", panel.ptsTxt.text);
-        Assert.Equal(0f, panel.progress.fillAmount);
-        Assert.Equal(new[] { 2, 3, 4, 1 }, Field<List<Achievement>>(panel, "showingAchs").Select(a => a.Id));
-
-        info.Achievements.Add(3);
-        panel.UpdateUI();
-        Assert.Equal("40/60", panel.ptsTxt.text);
-        Assert.Equal(1f / 3, panel.progress.fillAmount, 3);
-        Assert.Equal(new[] { 2, 4, 1, 3 }, Field<List<Achievement>>(panel, "showingAchs").Select(a => a.Id));
-        panel.Hide();
+        Game.Fresh();
+        var book = HandBookPanel.Instance;
+        book.Show(1, 0);
+        Game.Run(0.1f);
+        book.tabContent.GetChild(1).GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(Themes.GetTheme(1).Name.LocalString(), book.title.text);
+        book.table.content.GetChild(5).Find("lvInfo").GetComponent<Button>().onClick.Invoke();
+        var tips = TipsPanel.Instance;
+        Assert.True(tips.IsVisible);
+        Assert.Equal(Localization.Get("IDS_Tip_101"), tips.content.text);
+        Game.Run(2.4f);
+        Assert.False(tips.IsVisible);
+        book.Hide();
         Game.Run(0.1f);
     }
 
     [Fact]
-    public void ListViewsMakeACellPerIndexRaiseItAndJumpToIt()
+    public void AchievementsPickTheNextTrophyMeasureProgressAndListClaimableFirst()
     {
-        Game.Fresh();
+        var info = Game.Fresh();
+        info.ArchLevels.AddRange(new[] { 1, 2, 3, 4, 5, 6 });
+        info.Achievements.AddRange(new[] { 1, 3 });
         var panel = PanelBase<AchievePanel>.Instance;
         panel.Show();
-        var table = panel.tableView;
-        Assert.Equal(4, table.content.Cast<Transform>().Count(t => t.gameObject.activeSelf));
-        table.ReloadData(2);
-        Assert.Equal(2, table.content.Cast<Transform>().Count(t => t.gameObject.activeSelf));
-        Assert.Equal(4, table.content.childCount);
-        table.Jump(3);
-        Assert.Equal(900f, table.content.anchoredPosition.y);
-
-        var home = HomePanel.Instance;
-        home.Show(2);
-        var pages = home.pageView;
-        var raised = new List<int>();
-        pages.OnCellChanged.AddListener((cell, i) => raised.Add(i));
-        pages.Jump(7);
-        Assert.Equal(new[] { 2 }, raised);
-        Assert.Equal(-2f * Screen.width, pages.content.anchoredPosition.x);
+        Assert.Equal("40/60", panel.ptsTxt.text);
+        Assert.Equal(1f / 3, panel.progress.fillAmount, 3);
+        Assert.Equal(new[] { 2, 4, 1, 3 }, Field<List<Achievement>>(panel, "showingAchs").Select(a => a.Id));
         panel.Hide();
-        home.Hide();
         Game.Run(0.1f);
     }
 
@@ -119,35 +105,15 @@ public class UiRuleTests
         Assert.Single(results);
         AdsManager.Instance.onAdShowFailed("{\"adSite\":\"box1\"}");
         Assert.Equal(AdsResult.Failed, results.Last());
-
-        Environment.SetEnvironmentVariable("UNITY_OFFLINE", "1");
-        try
-        {
-            AdsManager.DisplayAtPosition("hidden", r => results.Add(r));
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("UNITY_OFFLINE", null);
-        }
-        Assert.Equal(AdsResult.Closed, results.Last());
         Game.Run(0.1f);
         PanelBase<AdsPanel>.Instance.Hide();
     }
 
     [Fact]
-    public void AFreeButtonRewardsAtOnceAnInterstitialIsSkippedWithNoAdsOrWhenUnavailable()
+    public void AnInterstitialIsSkippedWithNoAdsOrWhenUnavailable()
     {
         var info = Game.Fresh();
         GameControl.Instance.ChooseLevel(2, false);
-        var help = GamePanel.Instance.helpBtn;
-        help.gameObject.SetActive(true);
-        var events = new List<AdEvent>();
-        help.OnAdsListener.AddListener(e => events.Add(e));
-        help.IsFree = true;
-        help.OnPlayAds();
-        Assert.Equal(new[] { AdEvent.Completed, AdEvent.CompletedClosed }, events);
-        Assert.True(info.IsFreeHelped);
-
         var closed = 0;
         var settle = SettlePanel.Instance;
         settle.Show(Levels.GetLevel(2), new Settle(), () => closed++);

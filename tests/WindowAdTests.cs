@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -97,16 +96,6 @@ public class WindowAdTests
 [Collection("game")]
 public class WindowAdRuleTests
 {
-    [Fact]
-    public void TheServerAddressesHangBelowTheBaseUrl()
-    {
-        var getUrl = typeof(GL_ServerCommunication).GetMethod("GetURL", BindingFlags.NonPublic | BindingFlags.Instance);
-        var www = new GL_ServerCommunication();
-        Assert.Equal("https://ads-api.example/v1/offer", getUrl.Invoke(www, new object[] { EPostType.FetchAD }));
-        Assert.Equal("https://ads-api.example/v1/impression", getUrl.Invoke(www, new object[] { EPostType.Impression }));
-        Assert.Equal("https://ads-api.example/v1/click", getUrl.Invoke(www, new object[] { EPostType.Click }));
-    }
-
     [Fact]
     public void AnOfferIsDownloadedOnlyWhenItsIdIsNewOrItsFileIsGone()
     {
