@@ -74,9 +74,9 @@ static class Program
         {
             t = part.StartsWith("#") ? t.GetChild(int.Parse(part.Substring(1)))
                 : t.Cast<Transform>().FirstOrDefault(c => c.name == part || c.name == part + "(Clone)");
-            if (t == null) throw new ArgumentException("nothing at " + path);
+            if (t == null) break;
         }
-        var button = t.GetComponent<Button>();
+        var button = t?.GetComponent<Button>();
         if (button == null || !button.isActiveAndEnabled) Console.WriteLine("not clickable: " + path);
         else button.onClick.Invoke();
         Run(1);

@@ -68,7 +68,10 @@ public class AdsJobTests
     public void TheBannerShowsWhileTheGameRunsAndHidesWhenItIsLeft()
     {
         var host = new HostRun("{\"CurrLevel\":2,\"ArchLevels\":[1]}");
-        var s = host.Run("wait 1.1;screen;click GamePanel/homeBtn;screen;click HomePanel/backBtn;screen").Split("> screen");
+        var output = host.Run("wait 1.1;screen;click GamePanel/homeBtn;screen;click HomePanel/backBtn;"
+            + "click HomePanel/pageView/content/#0;click HandBookPanel/table/content/#1/lvInfo;screen");
+        var s = output.Split("> screen");
+        Assert.Contains("not clickable: HomePanel/backBtn", output);
         Assert.Contains("== BannerPanel", s[1]);
         Assert.DoesNotContain("== BannerPanel", s[2]);
         Assert.Contains("== BannerPanel", s[3]);
