@@ -72,7 +72,7 @@ static class Program
         var t = canvas;
         foreach (var part in path.Split('/'))
         {
-            t = part.StartsWith("#") ? t.GetChild(int.Parse(part.Substring(1)))
+            t = part.StartsWith("#") ? t.Cast<Transform>().ElementAtOrDefault(int.Parse(part.Substring(1)))
                 : t.Cast<Transform>().FirstOrDefault(c => c.name == part || c.name == part + "(Clone)");
             if (t == null) break;
         }
