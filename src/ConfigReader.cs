@@ -10,7 +10,7 @@ public class ConfigReader : IEnumerable<SafeDictionary<string, string>>
     public ConfigReader(string resPath)
     {
         string content = Resources.Load<TextAsset>("Config/" + resPath).text;
-        allline = content.Split('\n');
+        allline = content.Replace("\r", "").Split('\n');
         title = allline[0].Split(new char[] { ',', '\t' });
     }
 
@@ -35,7 +35,7 @@ public class ConfigReader : IEnumerable<SafeDictionary<string, string>>
     public static SafeDictionary<string,string> ToDictionary(string[] title,string[] content)
     {
         SafeDictionary<string, string> dic = new SafeDictionary<string, string>();
-        for (int i = 0; i < title.Length; i++)
+        for (int i = 0; i < title.Length && i < content.Length; i++)
         {
             if (string.IsNullOrWhiteSpace(title[i]))
             {

@@ -42,24 +42,33 @@ public static class JniHelper
         sig = sig + ")" + ClassSig[typeof(T)];
         Debug.Log(string.Format("FadBridge: call_jni_static_method: {0}/{1} :{2}", className, methodName, sig));
         IntPtr methodID = AndroidJNI.GetStaticMethodID(clazz, methodName, sig);
-        if (typeof(T) == typeof(Int32))
+        jvalue[] args = AndroidJNIHelper.CreateJNIArgArray(vs);
+        try
         {
-            return AndroidJNI.CallStaticIntMethod(clazz, methodID, AndroidJNIHelper.CreateJNIArgArray(vs));
-        }
-        if (typeof(T) == typeof(Void))
-        {
-            AndroidJNI.CallStaticVoidMethod(clazz, methodID, AndroidJNIHelper.CreateJNIArgArray(vs));
+            if (typeof(T) == typeof(Int32))
+            {
+                return AndroidJNI.CallStaticIntMethod(clazz, methodID, args);
+            }
+            if (typeof(T) == typeof(Void))
+            {
+                AndroidJNI.CallStaticVoidMethod(clazz, methodID, args);
+                return null;
+            }
+            if (typeof(T) == typeof(string))
+            {
+                return AndroidJNI.CallStaticStringMethod(clazz, methodID, args);
+            }
+            if (typeof(T) == typeof(bool))
+            {
+                return AndroidJNI.CallStaticBooleanMethod(clazz, methodID, args);
+            }
             return null;
         }
-        if (typeof(T) == typeof(string))
+        finally
         {
-            return AndroidJNI.CallStaticStringMethod(clazz, methodID, AndroidJNIHelper.CreateJNIArgArray(vs));
+            AndroidJNIHelper.DeleteJNIArgArray(vs, args);
+            AndroidJNI.DeleteLocalRef(clazz);
         }
-        if (typeof(T) == typeof(bool))
-        {
-            return AndroidJNI.CallStaticBooleanMethod(clazz, methodID, AndroidJNIHelper.CreateJNIArgArray(vs));
-        }
-        return null;
     }
 #endif
 }

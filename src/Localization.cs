@@ -48,7 +48,7 @@ public class Localization
             {
                 vs.Add(mDefaultLanguage);
             }
-            mDefaultLanguage = vs[0];
+            mCurrLanguage = mDefaultLanguage = vs[0];
         }
     }
 

@@ -34,7 +34,7 @@ public class LocalizationText : Text
 
     public void OnLocalize()
     {
-        text = Localization.Get(KeyString);
+        base.text = Localization.Get(KeyString);
     }
 
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class SafeDictionary<K,V> : Dictionary<K,V> where V : class
@@ -85,7 +86,7 @@ public class Safe<V> where V : class
 
     public static implicit operator float(Safe<V> v)
     {
-        return Convert.ToSingle(v.ToString("0"));
+        return Convert.ToSingle(v.ToString("0"), CultureInfo.InvariantCulture);
     }
 
     static public implicit operator string[](Safe<V> v)
@@ -121,9 +122,9 @@ public class Safe<V> where V : class
             var xyz = v.ToString().Split(new char[]{',',';'});
             if(xyz.Length == 3)
             {
-                vector3.x = float.Parse(xyz[0]);
-                vector3.y = float.Parse(xyz[1]);
-                vector3.z = float.Parse(xyz[2]);
+                vector3.x = float.Parse(xyz[0], CultureInfo.InvariantCulture);
+                vector3.y = float.Parse(xyz[1], CultureInfo.InvariantCulture);
+                vector3.z = float.Parse(xyz[2], CultureInfo.InvariantCulture);
             }
         }
         return vector3;

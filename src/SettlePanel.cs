@@ -126,7 +126,7 @@ public class SettlePanel : PanelBase<SettlePanel> {
                 clone.GetComponent<Image>().overrideSprite = firstFragIcon.overrideSprite;
                 Destroy(clone.GetComponent<Animator>());
                 DOTween.Sequence()
-                    .Append(clone.transform.DOJump(GamePanel.Instance.homeBtn.transform.position, 3 - i, 1, 0.65f, false))
+                    .Append(clone.transform.DOJump(GamePanel.Instance.homeBtn.transform.position, 3 - idx, 1, 0.65f, false))
                     .Join(clone.transform.DOScale(0.1f, 0.65f))
                     .OnComplete(() =>
                     {

@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -23,6 +25,28 @@ public class DataRuleTests
         Assert.Equal(0, (int)row["missing"]);
         Assert.True(row["missing"].IsEmpty);
         Assert.False((bool)row["missing"]);
+    }
+
+    [Fact]
+    public void ATableWithWindowsLineEndingsAndAShortRowReadsDecimalsWhateverTheCulture()
+    {
+        var file = Path.Combine(Resources.Root, "Config", "crlf_rows.csv");
+        File.WriteAllText(file, "id,name,angle,pos\r\n1,IDS_A,0.5,0.5;1;2\r\n2\r\n");
+        var culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            var rows = new ConfigReader("crlf_rows").ToList();
+            Assert.Equal(0.5f, (float)rows[0]["angle"]);
+            Assert.Equal(0.5f, ((Vector3)rows[0]["pos"]).x);
+            Assert.Equal(2, (int)rows[1]["id"]);
+            Assert.True(rows[1]["angle"].IsEmpty);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+            File.Delete(file);
+        }
     }
 
     [Fact]
@@ -70,9 +94,14 @@ public class DataRuleTests
     [Fact]
     public void LocalizationFallsBackToEnglishAndKeepsWhatIsNoKey()
     {
+        var label = new GameObject("label").AddComponent<LocalizationText>();
+        label.text = "IDS_LV_1";
         try
         {
+            LocalizationManager.OnLocalize();
             Localization.SwitchLanguage("French");
+            LocalizationManager.OnLocalize();
+            Assert.Equal("Pomme", label.text);
             Assert.Equal("Pomme", Localization.Get("IDS_LV_1"));
             Localization.SwitchLanguage("English");
             var english = Localization.Get("IDS_Trophy_3");
@@ -85,6 +114,7 @@ public class DataRuleTests
         finally
         {
             Localization.SwitchLanguage("English");
+            Object.Destroy(label.gameObject);
         }
     }
 }

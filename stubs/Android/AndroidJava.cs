@@ -76,6 +76,12 @@ namespace UnityEngine
             double n => new jvalue { d = n },
             _ => new jvalue { l = AndroidJNI.Ref(a) },
         }).ToArray();
+
+        public static void DeleteJNIArgArray(object[] args, jvalue[] jniArgs)
+        {
+            foreach (var v in jniArgs)
+                if (v.l != IntPtr.Zero) AndroidJNI.DeleteLocalRef(v.l);
+        }
     }
 
     /// <summary>Handles are indexes into a table of classes, methods and strings.</summary>
@@ -90,6 +96,8 @@ namespace UnityEngine
         }
 
         public static IntPtr FindClass(string name) => Ref(AndroidJavaObject.FindClass(name));
+
+        public static void DeleteLocalRef(IntPtr obj) => refs[(int)obj] = null;
 
         public static IntPtr GetStaticMethodID(IntPtr clazz, string name, string sig)
         {
