@@ -110,7 +110,7 @@ static class Program
         {
             var boxes = string.Join(" ", game.fbx.ball.Cube.transform.Cast<Transform>().Select(b => b.position + string.Concat(b.Cast<Transform>().Select(c => "+" + c.name))));
             Console.WriteLine("level " + game.theLevel.Id + " " + game.GameState + ": ball " + game.fbx.ball.transform.position
-                + ", boxes left " + game.fbx.ball.CubRemains + (boxes.Length > 0 ? ": " + boxes : "") + ", marks " + game.fbx.ball.Lines.Count);
+                + ", boxes left " + game.fbx.ball.CubeRemains + (boxes.Length > 0 ? ": " + boxes : "") + ", marks " + game.fbx.ball.Lines.Count);
         }
     }
 

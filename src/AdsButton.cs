@@ -72,7 +72,7 @@ public class AdsButton : MonoBehaviour, IAdsListener
     private void Awake()
     {
         InitArgs();
-        AdsManager.ReadyAtPostion(adSite);
+        AdsManager.ReadyAtPosition(adSite);
     }
 
     private void InitArgs()
@@ -133,7 +133,7 @@ public class AdsButton : MonoBehaviour, IAdsListener
     {
         Debug.Log($"AdsButton: OnEnable {adSite}");
         AdsManager.AddListeners(this);
-        AdsManager.ReadyAtPostion(adSite);
+        AdsManager.ReadyAtPosition(adSite);
         _isFinished = false;
         _isDisplaying = false;
         IsEnable = true;
@@ -163,10 +163,10 @@ public class AdsButton : MonoBehaviour, IAdsListener
     {
         _isFinished = false;
         _isDisplaying = false;
-        var isValidPostion = AdsManager.AvailableAtPosition(adSite);
+        var isValidPosition = AdsManager.AvailableAtPosition(adSite);
         if ((adType == AdType.Interstitial && Caches.info.IApPurchases.Contains(IapIds.NoAds))
             || IsFree || string.IsNullOrWhiteSpace(adSite)
-            || (adType == AdType.Interstitial && !isValidPostion))
+            || (adType == AdType.Interstitial && !isValidPosition))
         {
             onBaseButtonEvent?.Invoke();
             if (adType == AdType.Incentive && IsFree)
@@ -179,10 +179,10 @@ public class AdsButton : MonoBehaviour, IAdsListener
         {
             if (adType == AdType.Incentive)
             {
-                IsEnable = isValidPostion;
+                IsEnable = isValidPosition;
             }
 
-            if (isValidPostion)
+            if (isValidPosition)
             {
                 _isDisplaying = true;
                 AdsManager.DisplayAtPosition(adSite, null);
@@ -231,7 +231,7 @@ public class AdsButton : MonoBehaviour, IAdsListener
         }
     }
 
-    bool IsVaildParams(string param)
+    bool IsValidParams(string param)
     {
         if (!_isDisplaying)
         {
@@ -264,7 +264,7 @@ public class AdsButton : MonoBehaviour, IAdsListener
 
     public void OnAdShowFailed(string param)
     {
-        if (!IsVaildParams(param))
+        if (!IsValidParams(param))
         {
             return;
         }
@@ -280,7 +280,7 @@ public class AdsButton : MonoBehaviour, IAdsListener
 
     public void OnAdClosed(string param)
     {
-        if (!IsVaildParams(param))
+        if (!IsValidParams(param))
         {
             return;
         }
@@ -306,7 +306,7 @@ public class AdsButton : MonoBehaviour, IAdsListener
 
     public void OnAdPlayCompleted(string param)
     {
-        if (!IsVaildParams(param))
+        if (!IsValidParams(param))
         {
             return;
         }

@@ -41,16 +41,16 @@ public class AdsManager : MonoBehaviour
 	    // The native object must be obtained before the sites are queried below, otherwise those
 	    // queries make no native call.
 	    init_sdk();
-	    ReadyAtPostion("pass");
-	    ReadyAtPostion("help");
-	    ReadyAtPostion("hidden");
-        ReadyAtPostion("box1");
-        ReadyAtPostion("box2");
+	    ReadyAtPosition("pass");
+	    ReadyAtPosition("help");
+	    ReadyAtPosition("hidden");
+        ReadyAtPosition("box1");
+        ReadyAtPosition("box2");
         // The banner site is only prepared when the no-ads product is not among the recorded
         // purchases.
         if (!Caches.info.IApPurchases.Contains(IapIds.NoAds))
         {
-            ReadyAtPostion("Banner");
+            ReadyAtPosition("Banner");
         }       
     }
 
@@ -99,16 +99,16 @@ public class AdsManager : MonoBehaviour
 	/// Asks the native side about the site without using the answer; IniGSDK calls it once per
 	/// site.
 	/// </summary>
-	public static void ReadyAtPostion(string position){
+	public static void ReadyAtPosition(string position){
 		available_at_position(position);
 	}
 
 	/// <summary>
 	/// position (pass help hidden box1 box2 Banner)
 	/// </summary>
-	public static void ChangeVisiblility(string position, AdVisibility visibility)
+	public static void ChangeVisibility(string position, AdVisibility visibility)
 	{
-		Debug.LogWarning("AdsManager::ChangeVisiblility: " + position + " visibility: " + visibility);
+		Debug.LogWarning("AdsManager::ChangeVisibility: " + position + " visibility: " + visibility);
 		change_visibility_of_position(position, (int) visibility);
 	}
 
@@ -156,19 +156,19 @@ public class AdsManager : MonoBehaviour
 		Application.OpenURL(string.Format("https://play.google.com/store/apps/details?id={0}", Application.identifier));
 	}
 
-	// Object Interace
-	public static void AddListeners(IAdsListener interace)
+	// Listeners
+	public static void AddListeners(IAdsListener listener)
 	{
 		// Duplicates are found with Contains, which uses Equals; FAdsListener does not override
 		// it, so every DisplayAtPosition call that passes a callback adds a new listener.
-		if (!adsListeners.Contains(interace))
+		if (!adsListeners.Contains(listener))
 		{
-			adsListeners.Add(interace);
+			adsListeners.Add(listener);
 		}
 	}
-	public static void RemoveListeners(IAdsListener interace)
+	public static void RemoveListeners(IAdsListener listener)
 	{
-		adsListeners.Remove(interace);
+		adsListeners.Remove(listener);
 	}
 
 	
@@ -263,14 +263,14 @@ public class AdsManager : MonoBehaviour
 		Debug.LogWarning("AdsDelegate::onAdClicked: " + param);
 		// Iterates a copy because a matched FAdsListener removes itself from adsListeners during
 		// the loop, which would break enumeration of the live list.
-		var infaceGroup = adsListeners.ConvertAll(it => it);
-		foreach (var inface in infaceGroup)
+		var listeners = adsListeners.ConvertAll(it => it);
+		foreach (var listener in listeners)
 		{
 			// Substring match: a listener for "box1" fires for the parameter {"adSite":"box1"}
 			// regardless of case.
-			if (param.IndexOf(inface.AdSite, System.StringComparison.OrdinalIgnoreCase) >= 0)
+			if (param.IndexOf(listener.AdSite, System.StringComparison.OrdinalIgnoreCase) >= 0)
 			{
-				inface.OnAdClicked(param);
+				listener.OnAdClicked(param);
 			}
 		}
 	}
@@ -286,12 +286,12 @@ public class AdsManager : MonoBehaviour
 			PanelBase<LoadingPanel>.Instance.Hide();
 		} 
 
-		var infaceGroup = adsListeners.ConvertAll(it => it);
-		foreach (var inface in infaceGroup)
+		var listeners = adsListeners.ConvertAll(it => it);
+		foreach (var listener in listeners)
 		{
-			if (param.IndexOf(inface.AdSite, System.StringComparison.OrdinalIgnoreCase) >= 0)
+			if (param.IndexOf(listener.AdSite, System.StringComparison.OrdinalIgnoreCase) >= 0)
 			{
-				inface.OnAdClosed(param);
+				listener.OnAdClosed(param);
 			}
 		}
 	}
@@ -299,12 +299,12 @@ public class AdsManager : MonoBehaviour
 	public void onAdImpressed(string param)
 	{
 		Debug.LogWarning("AdsDelegate::onAdImpressed: " + param);	
-		var infaceGroup = adsListeners.ConvertAll(it => it);
-		foreach (var inface in infaceGroup)
+		var listeners = adsListeners.ConvertAll(it => it);
+		foreach (var listener in listeners)
 		{
-			if (param.IndexOf(inface.AdSite, System.StringComparison.OrdinalIgnoreCase) >= 0)
+			if (param.IndexOf(listener.AdSite, System.StringComparison.OrdinalIgnoreCase) >= 0)
 			{
-				inface.OnAdImpressed(param);
+				listener.OnAdImpressed(param);
 			}
 		}
 	}
@@ -326,12 +326,12 @@ public class AdsManager : MonoBehaviour
 			PanelBase<LoadingPanel>.Instance.Hide();
 		} 
 		
-		var infaceGroup = adsListeners.ConvertAll(it => it);
-		foreach (var inface in infaceGroup)
+		var listeners = adsListeners.ConvertAll(it => it);
+		foreach (var listener in listeners)
 		{
-			if (param.IndexOf(inface.AdSite, System.StringComparison.OrdinalIgnoreCase) >= 0)
+			if (param.IndexOf(listener.AdSite, System.StringComparison.OrdinalIgnoreCase) >= 0)
 			{
-				inface.OnAdPlayCompleted(param);
+				listener.OnAdPlayCompleted(param);
 			}
 		}
 	}
@@ -344,12 +344,12 @@ public class AdsManager : MonoBehaviour
 			currLoadingSite = "";
 			PanelBase<LoadingPanel>.Instance.Hide();
 		} 
-		var infaceGroup = adsListeners.ConvertAll(it => it);
-		foreach (var inface in infaceGroup)
+		var listeners = adsListeners.ConvertAll(it => it);
+		foreach (var listener in listeners)
 		{
-			if (param.IndexOf(inface.AdSite, System.StringComparison.OrdinalIgnoreCase) >= 0)
+			if (param.IndexOf(listener.AdSite, System.StringComparison.OrdinalIgnoreCase) >= 0)
 			{
-				inface.OnAdShowFailed(param);
+				listener.OnAdShowFailed(param);
 			}
 		}
 	}
@@ -372,18 +372,18 @@ public class AdsManager : MonoBehaviour
 		}		
 	}
 
-	public void onChangeVisiblilityTestAdsPanel(string adSite_Visiblility)
+	public void onChangeVisiblilityTestAdsPanel(string adSiteVisibility)
 	{
-		Debug.Log("AdsDelegate: onChangeVisiblilityTestAdsPanel " + adSite_Visiblility);
+		Debug.Log("AdsDelegate: onChangeVisiblilityTestAdsPanel " + adSiteVisibility);
 		// Expects "site:number": "Banner:1" hides the banner panel and any other number shows it.
 		// A missing colon or a non-integer part throws, and non-banner sites are ignored.
-		string[] adAndVisiblility = adSite_Visiblility.Split(':');
-		var adSite = adAndVisiblility[0];
-		int visiblility = int.Parse(adAndVisiblility[1]);
+		string[] adAndVisibility = adSiteVisibility.Split(':');
+		var adSite = adAndVisibility[0];
+		int visibility = int.Parse(adAndVisibility[1]);
 
 		if (adSite.IndexOf("Banner", System.StringComparison.OrdinalIgnoreCase) >= 0)
 		{
-			if (visiblility == 1)
+			if (visibility == 1)
 			{
 				PanelBase<BannerPanel>.Instance.Hide();
 			}

@@ -65,7 +65,7 @@ public static class Caches
         });
         foreach(IapId iapId in IapIds.All)
         {
-            if(IAPManager.Instance.CheckIsSubcripted(iapId))
+            if(IAPManager.Instance.CheckIsSubscribed(iapId))
             {
                 info.IApPurchases.AddOnly(iapId);
             }

@@ -36,13 +36,13 @@ public class GL_DownloadLogic
             {
                 Debug.LogError("~~~广告视频下载成功");
                 byte[] bytes = www.downloadHandler.data;
-                CreatFile(bytes);
+                CreateFile(bytes);
                 Singleton.Instance.m_SmallAdMgr.m_WindowAD.VideoDownloadSuccessful();
             }
         }
     }
 
-    private void CreatFile(byte[] bytes)
+    private void CreateFile(byte[] bytes)
     {
         FileStream stream = _file.Create();
         stream.Write(bytes, 0, bytes.Length);

@@ -4,7 +4,7 @@ public class GL_WindowAD {
     public WA_CB_OfferInfo offerInfo = new WA_CB_OfferInfo();
     public WA_CB_Offer _curADInfo;
     public WA_CB_Offer _localADInfo;
-    public WA_CB_Offer _networkADInof;
+    public WA_CB_Offer _networkADInfo;
 
     public void Init()
     {
@@ -18,7 +18,7 @@ public class GL_WindowAD {
 
         if (Singleton.Instance.m_SmallAdMgr.m_IsSaveNetData)
         {
-            _networkADInof = Singleton.Instance.m_SmallAdMgr.GetSaveNetData();
+            _networkADInfo = Singleton.Instance.m_SmallAdMgr.GetSaveNetData();
         }
     }
 
@@ -30,13 +30,13 @@ public class GL_WindowAD {
         }
     }
 
-    public bool IsLoaclAD(ref WA_CB_Offer info)
+    public bool IsLocalAD(ref WA_CB_Offer info)
     {
         if(Network.IsInternet())
         {
-            if(_networkADInof != null)
+            if(_networkADInfo != null)
             {
-                info = _curADInfo = _networkADInof;
+                info = _curADInfo = _networkADInfo;
                 return false;
             }
         }
@@ -82,9 +82,9 @@ public class GL_WindowAD {
     public void VideoDownloadSuccessful()
     {
         Singleton.Instance.m_SmallAdMgr._windowsADIdentifier = offerInfo.offers[0].offer_id;
-        _networkADInof = offerInfo.offers[0];
-        _networkADInof.creative_url = Singleton.Instance.m_SmallAdMgr.m_DownLoadLogic._filePath;
-        Singleton.Instance.m_SmallAdMgr.SaveNetData(_networkADInof);
+        _networkADInfo = offerInfo.offers[0];
+        _networkADInfo.creative_url = Singleton.Instance.m_SmallAdMgr.m_DownLoadLogic._filePath;
+        Singleton.Instance.m_SmallAdMgr.SaveNetData(_networkADInfo);
     }
 
     public void CB_FetchAD(string str)
@@ -109,9 +109,9 @@ public class GL_WindowAD {
 
         if (Singleton.Instance.m_SmallAdMgr._windowsADIdentifier == cb_offerInfo.offer_id && Singleton.Instance.m_SmallAdMgr.m_DownLoadLogic.IsFileExist())
         {
-            _networkADInof = cb_offerInfo;
-            _networkADInof.creative_url = Singleton.Instance.m_SmallAdMgr.m_DownLoadLogic._filePath;
-            Singleton.Instance.m_SmallAdMgr.SaveNetData(_networkADInof);
+            _networkADInfo = cb_offerInfo;
+            _networkADInfo.creative_url = Singleton.Instance.m_SmallAdMgr.m_DownLoadLogic._filePath;
+            Singleton.Instance.m_SmallAdMgr.SaveNetData(_networkADInfo);
         }
         else
         {

@@ -54,7 +54,7 @@ public class GamePanel : PanelBase<GamePanel>
     private void OnIapPurchased(IapId id)
     {
         if (IapIds.NoAds.Equals(id))
-            AdsManager.ChangeVisiblility("Banner", AdVisibility.Hidden);
+            AdsManager.ChangeVisibility("Banner", AdVisibility.Hidden);
     }
 
     public void UpdateBanner()
@@ -62,9 +62,9 @@ public class GamePanel : PanelBase<GamePanel>
         if (Caches.info == null || Caches.info.IApPurchases.Contains(IapIds.NoAds))
             return;
         if (isRunning)
-            AdsManager.ChangeVisiblility("Banner", AdVisibility.Visibility);
+            AdsManager.ChangeVisibility("Banner", AdVisibility.Visibility);
         else
-            AdsManager.ChangeVisiblility("Banner", AdVisibility.Hidden);
+            AdsManager.ChangeVisibility("Banner", AdVisibility.Hidden);
     }
 
     protected override void OnEnter()
@@ -99,9 +99,9 @@ public class GamePanel : PanelBase<GamePanel>
         nextLv.text = (theLevel.Index + 2).ToString();
         readyShowHelpLight = 0;
         lastBoxNum = 0;
-        AdsManager.ReadyAtPostion("help");
-        AdsManager.ReadyAtPostion("hidden");
-        AdsManager.ReadyAtPostion("pass");
+        AdsManager.ReadyAtPosition("help");
+        AdsManager.ReadyAtPosition("hidden");
+        AdsManager.ReadyAtPosition("pass");
         boxSettle = Settles.SettleMail(theLevel);
     }
 
@@ -112,15 +112,15 @@ public class GamePanel : PanelBase<GamePanel>
             hasShowRateus = true;
             RateusPanel.Instance.Show();
         }
-        var anyIndex = Levels.GetLevel(29);
-        var anyId = Levels.GetLevel(Levels.NewbieLevel);
-        if (theLevel.IsNormal && anyIndex.IsFinished && (isFirstGameToday || (theLevel.Index - anyIndex.Index) % 9 == 1))
+        var smallAdLevel = Levels.GetLevel(29);
+        var newbieLevel = Levels.GetLevel(Levels.NewbieLevel);
+        if (theLevel.IsNormal && smallAdLevel.IsFinished && (isFirstGameToday || (theLevel.Index - smallAdLevel.Index) % 9 == 1))
         {
             Singleton.Instance.m_SmallAdMgr.CreateSmallAd(miniAds);
             newbieHand.Show(false);
             isFirstGameToday = false;
         }
-        else if (!anyId.IsFinished)
+        else if (!newbieLevel.IsFinished)
         {
             newbieHand.Show(true);
         }
@@ -253,7 +253,7 @@ public class GamePanel : PanelBase<GamePanel>
 
         if (helpBtn != null && theLevel != null && theLevel.HelpTime > 0 && fbx.helpBalls.Count == 0)
             if (!isHelped && !helpBtn.gameObject.activeSelf)
-                if (fbx.ball.CubRemains <= theLevel.HelpTime)
+                if (fbx.ball.CubeRemains <= theLevel.HelpTime)
                 {
                     if (Caches.info.IsFreeHelped && !Caches.info.IApPurchases.Contains(IapIds.NoAds))
                     {

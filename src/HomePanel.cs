@@ -31,7 +31,7 @@ public class HomePanel : PanelBase<HomePanel>
 
     private void OnIapPurchased(IapId iapId)
     {
-        UpdatUI();
+        UpdateUI();
     }
 
     void Awake()
@@ -54,7 +54,7 @@ public class HomePanel : PanelBase<HomePanel>
             }
             else
             {
-                UpdatUI();
+                UpdateUI();
             }
         }
 
@@ -62,7 +62,7 @@ public class HomePanel : PanelBase<HomePanel>
 
     protected override void OnShow()
     {
-        UpdatUI();
+        UpdateUI();
     }
 
     public void Show(int themeId)
@@ -94,7 +94,7 @@ public class HomePanel : PanelBase<HomePanel>
         pageView.Jump(Themes.GetTheme(themeId).Index);
     }
 
-    public void UpdatUI()
+    public void UpdateUI()
     {
         pageView.ReloadData(Themes.Count);
 
@@ -124,7 +124,7 @@ public class HomePanel : PanelBase<HomePanel>
             if (Settles.HasOffLineBox())
             {
                 boxAnimator.enabled = true;
-                AdsManager.ReadyAtPostion("box2");
+                AdsManager.ReadyAtPosition("box2");
             }
             else if (Settles.NextOffLineBox() > 0)
             {
@@ -143,7 +143,7 @@ public class HomePanel : PanelBase<HomePanel>
     {
         base.OnEnter();
 
-        UpdatUI();
+        UpdateUI();
     }
 
     public void OnCellChanged(PageViewCell cell, int index)
@@ -194,7 +194,7 @@ public class HomePanel : PanelBase<HomePanel>
             {
                 Caches.info.LastBoxTime.Add(TimeUtils.ToTimeStamp(DateTime.Now));
                 Caches.Save();
-                UpdatUI();
+                UpdateUI();
             });
         }
     }

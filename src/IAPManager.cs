@@ -125,7 +125,7 @@ public class IAPManager : Mono_Singleton_DontDestroyOnLoad<IAPManager>, IStoreLi
         return storeController != null ? storeController.products.WithID(id) : null;
     }
 
-    public bool CheckIsSubcripted(IapId iapId)
+    public bool CheckIsSubscribed(IapId iapId)
     {
         Product p = GetProduct(iapId);
         return p != null && p.hasReceipt;

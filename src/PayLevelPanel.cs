@@ -79,11 +79,11 @@ public class PayLevelPanel : PanelBase<PayLevelPanel>
     {
         if (cell is HandBookCell handbookCell)
         {
-            handbookCell.UpdateUI(payLevels[idx], OnReayLevelPay);
+            handbookCell.UpdateUI(payLevels[idx], OnReadyLevelPay);
         }
     }
 
-    void OnReayLevelPay(Level level)
+    void OnReadyLevelPay(Level level)
     {
         lastPayLevel = level;
     }

@@ -1,18 +1,18 @@
 using UnityEngine;
 
 public class SettingControl : MonoBehaviour {
-    private SettingPanel settlePanel;
+    private SettingPanel settingPanel;
 
     private void Start()
     {
-        settlePanel = Instantiate(Reses.Load<SettingPanel>("UI/Prefabs/SettingPanel"), this.transform, false);
+        settingPanel = Instantiate(Reses.Load<SettingPanel>("UI/Prefabs/SettingPanel"), this.transform, false);
     }
 
     public void OnSettingClicked()
     {
         AudioManager.PlayEffect("Sound/sound001");
 
-        if (settlePanel.gameObject.activeSelf) settlePanel.Hide();
-        else settlePanel.Show();
+        if (settingPanel.gameObject.activeSelf) settingPanel.Hide();
+        else settingPanel.Show();
     }
 }

@@ -8,8 +8,8 @@ public class SettingPanel : MonoBehaviour {
     public Button gameCenter;
 
     private float lastTick;
-    private float t1 = 0.15f;
-    private float t2 = 0.1f;
+    private float stretchTime = 0.15f;
+    private float settleTime = 0.1f;
     private float showTick;
 
     private void Start()
@@ -43,14 +43,14 @@ public class SettingPanel : MonoBehaviour {
         {
             showTick += Time.deltaTime;
 
-            if (showTick < t1)
+            if (showTick < stretchTime)
             {
-                float i = showTick / t1;
+                float i = showTick / stretchTime;
                 root.transform.localScale = new Vector3(1, Mathf.Lerp(0f, 1.2f, Mathf.Sqrt(i)), 1);
             }
-            else if (showTick < t1 + t2)
+            else if (showTick < stretchTime + settleTime)
             {
-                float i = (showTick - t1) / t2;
+                float i = (showTick - stretchTime) / settleTime;
                 root.transform.localScale = new Vector3(1f, Mathf.Lerp(1.2f, 1f, Mathf.Sqrt(i)), 1f);
             }
             else
@@ -102,9 +102,9 @@ public class SettingPanel : MonoBehaviour {
         lastTick = Time.time;
         AudioManager.PlayEffect("Sound/sound001");
 
-        int position = 1 - PlayerPrefs.GetInt("Sound", 1);
-        PlayerPrefs.SetInt("Sound", position);
-        AudioManager.Volume = position;
+        int volume = 1 - PlayerPrefs.GetInt("Sound", 1);
+        PlayerPrefs.SetInt("Sound", volume);
+        AudioManager.Volume = volume;
 
         UpdateUI();
     }

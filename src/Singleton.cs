@@ -60,7 +60,7 @@ public class GL_SmallAdManager : MonoBehaviour
     public void CreateSmallAd(GameObject parent)
     {
         WA_CB_Offer offer = null;
-        bool isLocal = m_WindowAD.IsLoaclAD(ref offer);
+        bool isLocal = m_WindowAD.IsLocalAD(ref offer);
         var ad = new GameObject("SmallAd");
         ad.transform.SetParent(parent.transform, false);
         var button = ad.AddComponent<Button>();

@@ -16,7 +16,7 @@ public class SphereControl : MonoBehaviour
     /// <summary>
     /// 剩余的方块数
     /// </summary>
-    public int CubRemains
+    public int CubeRemains
     {
         get { return Cube.transform.childCount; }
     }

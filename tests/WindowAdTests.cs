@@ -106,17 +106,17 @@ public class WindowAdRuleTests
         string Offer(int id) => "{\"code\":200,\"msg\":\"ok\",\"offers\":[{\"offer_id\":" + id + ",\"offer_name\":\"n" + id
             + "\",\"click_url\":\"c\",\"creative_url\":\"http://127.0.0.1:" + server.Port + "/v1/creative/" + id + ".mp4\"}]}";
         File.Delete(manager.m_DownLoadLogic._filePath);
-        ad._networkADInof = null;
+        ad._networkADInfo = null;
 
         ad.CB_FetchAD("{\"code\":400,\"msg\":\"no\",\"offers\":[]}");
         ad.CB_FetchAD("{\"code\":200,\"msg\":\"ok\",\"offers\":[]}");
-        Assert.Null(ad._networkADInof);
+        Assert.Null(ad._networkADInfo);
 
         ad.CB_FetchAD(Offer(5));
         Game.Run(0.1f);
         Assert.True(server.WaitFor("creative 5"));
         Assert.Equal(5, manager.GetSaveNetData().offer_id);
-        Assert.Equal(manager.m_DownLoadLogic._filePath, ad._networkADInof.creative_url);
+        Assert.Equal(manager.m_DownLoadLogic._filePath, ad._networkADInfo.creative_url);
 
         ad.CB_FetchAD(Offer(5));
         Game.Run(0.1f);
