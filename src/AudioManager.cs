@@ -43,7 +43,7 @@ public class AudioManager : MonoBehaviour
         {
             return;
         }
-        instance.uiAudio.clip = (AudioClip)Reses.Load(music);        
+        instance.uiAudio.clip = Reses.Load(music);        
         instance.uiAudio.Play();
     }
 
@@ -54,6 +54,6 @@ public class AudioManager : MonoBehaviour
             return;
         }
         // PlayOneShot overlays the effect without replacing the clip that PlayMusic set.
-        instance.uiAudio.PlayOneShot((AudioClip)Reses.Load(effect));
+        instance.uiAudio.PlayOneShot(Reses.Load(effect));
     }
 }

@@ -46,12 +46,12 @@ public class BoxPanel : PanelBase<BoxPanel>
         switch (type)
         {
             case BoxType.Mail:
-                spBox.skeletonDataAsset = (SkeletonDataAsset)Reses.Load("Spine/sp_theme_gift02_SkeletonData");
+                spBox.skeletonDataAsset = Reses.Load("Spine/sp_theme_gift02_SkeletonData");
                 spBox.Initialize(true);
                 boxDesc.text = Reses.LocalString("IDS_OpenBoxDesc1");
                 break;
             case BoxType.OnLine:
-                spBox.skeletonDataAsset = (SkeletonDataAsset)Reses.Load("Spine/sp_theme_gift_SkeletonData");
+                spBox.skeletonDataAsset = Reses.Load("Spine/sp_theme_gift_SkeletonData");
                 spBox.Initialize(true);
                 boxDesc.text = Reses.LocalString("IDS_OpenBoxDesc");
                 break;
@@ -87,7 +87,7 @@ public class BoxPanel : PanelBase<BoxPanel>
             case AdEvent.CompletedClosed:
                 Caches.info.ClearTemps();
                 boxInfo.SetActive(false);
-                colseBtn.image.overrideSprite = (Sprite)Reses.Load("UI/btn_zhuye");
+                colseBtn.image.overrideSprite = Reses.Load("UI/btn_zhuye");
                 spBox.transform.localPosition = new Vector3(0, -700, 0);
                 this.Invoke(0.75f, ()=> {
                     spBox.AnimationState.ClearTracks();
@@ -105,7 +105,7 @@ public class BoxPanel : PanelBase<BoxPanel>
                             var level = Items.GetItem(boxSettle.drops[index * 2]).Level;
                             var frag = Instantiate(fragTemplet);
                             frag.transform.SetParent(fragTemplet.transform.parent, false);
-                            frag.overrideSprite = (Sprite)level.Fragment.Icon;
+                            frag.overrideSprite = level.Fragment.Icon;
                             frag.gameObject.SetActive(true);
                             frag.transform.localPosition = spBox.transform.localPosition + new Vector3(0, 120, 0);
                             frag.transform.localScale = Vector3.zero;

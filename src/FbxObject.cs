@@ -23,7 +23,7 @@ public class FbxObject
     {
         if(pathMat == null)
         {
-            pathMat = (Material)Reses.Load("Level/Materials/_path_tx");
+            pathMat = Reses.Load("Level/Materials/_path_tx");
             pathMat.mainTexture = new Texture2D(1,1);
         }
         Texture2D texture2D = (pathMat.mainTexture as Texture2D);
@@ -50,7 +50,7 @@ public class FbxObject
     public static FbxObject CreateFbxObject(Level level,Transform parent)
     {
         FbxObject fbxObj = new FbxObject();
-        PhysicMaterial matBounce = Resources.Load<PhysicMaterial>("Bounce");
+        PhysicMaterial matBounce = R.Bounce;
 
         //root
         GameObject fbxRoot = new GameObject("GameRoot");
@@ -73,9 +73,8 @@ public class FbxObject
         Transform cube = fbx.transform.Find("box");
         foreach(Transform cubeWallTf in cube.transform)
         {
-            Component cubeWall = cubeWallTf as Component;
-            cubeWall.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-            cubeWall.GetComponent<MeshRenderer>().enabled = false;
+            cubeWallTf.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+            cubeWallTf.GetComponent<MeshRenderer>().enabled = false;
         }
 
         //add collider to pan
@@ -92,9 +91,9 @@ public class FbxObject
             Collider collider = path.gameObject.AddComponent<BoxCollider>();
             collider.material = matBounce;
 
-            Material pathMat = path.GetComponent<Renderer>().material = GetPathMaterial(level.Theme.PathColor);
+            path.GetComponent<Renderer>().material = GetPathMaterial(level.Theme.PathColor);
 
-            if (!!pan)
+            if (pan != null)
             {
                 path.transform.parent = pan;
             }
@@ -122,7 +121,7 @@ public class FbxObject
             ball.Rigid = rigidbody;
 
             //create trail line
-            Transform lineObj = (Transform)Reses.Instantiate("UI/Prefabs/DrawLine");
+            Transform lineObj = Reses.Instantiate("UI/Prefabs/DrawLine");
             lineObj.localScale *= sphereCollider.radius / 0.5f;
             lineObj.SetParent(path, false);
             lineObj.gameObject.SetActive(false);

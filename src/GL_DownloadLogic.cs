@@ -16,10 +16,8 @@ public class GL_DownloadLogic
 
     public void DownloadVideo(string path)
     {
-        string url = path;
-        string saveFile = _filePath;
-        _file = new FileInfo(saveFile);
-        Singleton.Instance.m_SmallAdMgr.StartCoroutine(DownFile(url));
+        _file = new FileInfo(_filePath);
+        Singleton.Instance.m_SmallAdMgr.StartCoroutine(DownFile(path));
     }
 
     private IEnumerator DownFile(string url)
@@ -52,11 +50,6 @@ public class GL_DownloadLogic
 
     public bool IsFileExist()
     {
-
-        bool isExist = File.Exists(_filePath);
-        if (isExist)
-            return true;
-        else
-            return false;
+        return File.Exists(_filePath);
     }
 }

@@ -86,8 +86,8 @@ public class GamePanel : PanelBase<GamePanel>
     {
         theLevel = level;
         homeBtn.gameObject.SetActive(Caches.info.ArchLevels.Contains(Levels.NewbieLevel));
-        bgImage.overrideSprite = (Sprite)level.Theme.SceneBg;
-        partImage.overrideSprite = (Sprite)level.Theme.ScenePart;
+        bgImage.overrideSprite = level.Theme.SceneBg;
+        partImage.overrideSprite = level.Theme.ScenePart;
         levelText.text = level.Title;
         isHelped = false;
         readySkipTick = 0;

@@ -56,16 +56,16 @@ public class HandBookCell : TableViewCell
             fragInfo.SetActive(false);
             icon.gameObject.SetActive(false);
             title.gameObject.SetActive(false);
-            bg.overrideSprite = (Sprite)Reses.Load(string.Format("UI/hb_new_di{0}", (int)level.Type));
+            bg.overrideSprite = Reses.Load(string.Format("UI/hb_new_di{0}", (int)level.Type));
             choosed.gameObject.SetActive(theLevel.IsOpened);
             if (!theLevel.IsFinished && !theLevel.IsOpened)
             {
-                icon.overrideSprite = (Sprite)Reses.Load(string.Format("UI/hb_wenhao_{0}", (int)level.Type));
+                icon.overrideSprite = Reses.Load(string.Format("UI/hb_wenhao_{0}", (int)level.Type));
                 icon.material = icon.defaultMaterial;
             }
             else
             {
-                icon.overrideSprite = (Sprite)level.Icon;
+                icon.overrideSprite = level.Icon;
                 icon.material = theLevel.IsFinished ? icon.defaultMaterial : R.MAT_COLORED;
             }
 
@@ -91,7 +91,7 @@ public class HandBookCell : TableViewCell
                 {
                     fragInfo.SetActive(true);
                     fragIcon.gameObject.SetActive(true);
-                    fragIcon.overrideSprite = (Sprite)level.Fragment.Icon;
+                    fragIcon.overrideSprite = level.Fragment.Icon;
                     fragFinished.gameObject.SetActive(true);
                     fragPlayBtn.gameObject.SetActive(true);
                 }
@@ -107,7 +107,7 @@ public class HandBookCell : TableViewCell
                     {
                         fragInfo.SetActive(true);
                         fragIcon.gameObject.SetActive(true);
-                        fragIcon.overrideSprite = (Sprite)level.Fragment.Icon;
+                        fragIcon.overrideSprite = level.Fragment.Icon;
                         fragNum.gameObject.SetActive(true);
                         fragNum.text = level.Fragment.ProgressString;
                         fragGetBtn.gameObject.SetActive(true);
@@ -117,7 +117,7 @@ public class HandBookCell : TableViewCell
                     {
                         fragInfo.SetActive(true);
                         fragIcon.gameObject.SetActive(true);
-                        fragIcon.overrideSprite = (Sprite)level.Fragment.Icon;
+                        fragIcon.overrideSprite = level.Fragment.Icon;
                         fragNum.gameObject.SetActive(true);
                         fragNum.text = level.Fragment.ProgressString;
                         title.gameObject.SetActive(true);
@@ -129,7 +129,7 @@ public class HandBookCell : TableViewCell
         else
         {
             payInfo.SetActive(true);
-            payBg.overrideSprite = (Sprite)theLevel.PayBg;
+            payBg.overrideSprite = theLevel.PayBg;
             payTitle.text = theLevel.PayTitle;
             payDesc.text = theLevel.PayDesc;
             payTitle.color = payDesc.color = theLevel.PayColor;

@@ -20,7 +20,7 @@ public class HandBookPanel : PanelBase<HandBookPanel>
         for (int i = 0; i < tabContent.childCount; i++)
         {
             var btn = tabContent.GetChild(i).GetComponent<Button>();
-            btn.image.overrideSprite = (Sprite)Reses.Load("UI/dbtn_" + Themes.GetThemeByIdx(i).Id);
+            btn.image.overrideSprite = Reses.Load("UI/dbtn_" + Themes.GetThemeByIdx(i).Id);
             int idx = i;
             btn.onClick.AddListener(() =>
             {

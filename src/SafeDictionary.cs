@@ -66,12 +66,12 @@ public class Safe<V> where V : class
 
     public static implicit operator IapId(Safe<V> v)
     {
-        return (IapId)v.ToString();
+        return v.ToString();
     }
 
     public static implicit operator Res(Safe<V> v)
     {
-        return (Res)v.ToString();
+        return v.ToString();
     }
 
     public static implicit operator bool(Safe<V> v)

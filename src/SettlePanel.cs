@@ -58,7 +58,7 @@ public class SettlePanel : PanelBase<SettlePanel> {
         if(settle.isFirstDrop)
         {
             firstFragIcon.gameObject.SetActive(true);
-            firstFragIcon.overrideSprite = (Sprite)dropLevel.Fragment.Icon;
+            firstFragIcon.overrideSprite = dropLevel.Fragment.Icon;
 
             firstDoubleBtn.gameObject.SetActive(this.theLevel.IsShowDouble);
             firstDoubleBtn.IsFree = !Caches.info.IsFreeDoubled;
@@ -74,7 +74,7 @@ public class SettlePanel : PanelBase<SettlePanel> {
             rewardInfo.SetActive(true);
             challengeInfo.SetActive(false);
 
-            fragIcon.overrideSprite = (Sprite)dropLevel.Fragment.Icon;
+            fragIcon.overrideSprite = dropLevel.Fragment.Icon;
             fragNum.gameObject.SetActive(true);
             fragNum.text = dropLevel.Fragment.ProgressString;
             fragProg.fillAmount = dropLevel.Fragment.Progress;

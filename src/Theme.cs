@@ -167,7 +167,7 @@ public static class Themes
 
             if (level != null && theme != null)
             {
-                theme.Levels.Add(Levels.GetLevel(levelId));
+                theme.Levels.Add(level);
             }
         }
     }

@@ -31,28 +31,27 @@ public class TipsPanel : PanelBase<TipsPanel> {
         v3.y += (1 - rt.pivot.y) * rt.rect.height * rt.localScale.y;
 
         content.text = msg;
-        RectTransform trans = root;
-        trans.localScale = Vector3.zero;
+        root.localScale = Vector3.zero;
         float width = v3.x / Screen.width;
-        float textWidth = trans.rect.width;
+        float textWidth = root.rect.width;
         if(width < 0.33)
         {
-            trans.pivot = new Vector2(0f, 0f);
-            trans.anchoredPosition = new Vector2(-textWidth / 2, v3.y - Screen.height / 2);
+            root.pivot = new Vector2(0f, 0f);
+            root.anchoredPosition = new Vector2(-textWidth / 2, v3.y - Screen.height / 2);
         }
         else if(width < 0.66)
         {
-            trans.pivot = new Vector2(0.5f, 0f);
-            trans.anchoredPosition = new Vector2(0, v3.y - Screen.height / 2);
+            root.pivot = new Vector2(0.5f, 0f);
+            root.anchoredPosition = new Vector2(0, v3.y - Screen.height / 2);
         }
         else
         {
-            trans.pivot = new Vector2(1f, 0f);
-            trans.anchoredPosition = new Vector2(textWidth / 2, v3.y - Screen.height / 2);
+            root.pivot = new Vector2(1f, 0f);
+            root.anchoredPosition = new Vector2(textWidth / 2, v3.y - Screen.height / 2);
         }
 
-        tween = DOTween.Sequence().Append(trans.DOScale(1, 0.15f).SetEase(Ease.OutBack))
-            .Append(trans.DOScale(1, 2f).OnComplete(Hide));
+        tween = DOTween.Sequence().Append(root.DOScale(1, 0.15f).SetEase(Ease.OutBack))
+            .Append(root.DOScale(1, 2f).OnComplete(Hide));
     }
 
     public void OnClicked()
