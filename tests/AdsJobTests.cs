@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-/// <summary>Issue 4: rewarded ads through the SDK's test mode, the loading panel, free buttons, offline.</summary>
+/// <summary>Rewarded ads through the SDK's test mode, the loading panel, free buttons, offline.</summary>
 public class AdsJobTests
 {
     const string OneShort = "{\"CurrLevel\":3,\"ArchLevels\":[1,2],\"SaveFragment\":[1001,2]}";
@@ -78,7 +78,7 @@ public class AdsJobTests
     }
 }
 
-/// <summary>Issue 4: the SDK calls the game makes outside any button.</summary>
+/// <summary>The SDK calls the game makes outside any button.</summary>
 [Collection("game")]
 public class AdsSdkTests
 {

@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-/// <summary>Issue 6: home, handbook, achievements, replay, tips.</summary>
+/// <summary>Home, handbook, achievements, replay, tips.</summary>
 public class HomeJobTests
 {
     const string Cards = "  pageView/content/";

@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Issue 4: JniHelper calls a static Java method by name and the signature it builds.</summary>
+/// <summary>JniHelper calls a static Java method by name and the signature it builds.</summary>
 public class JniTests
 {
     [Fact]

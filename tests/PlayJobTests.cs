@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-/// <summary>Issue 3: play, help, mail box, settlement, rate us.</summary>
+/// <summary>Play, help, mail box, settlement, rate us.</summary>
 public class PlayJobTests
 {
     const string Play = "drag 384 0;drag 384 0;drag 0 384;drag -384 0;";

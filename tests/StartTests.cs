@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-/// <summary>Issue 2: the game starts, saves and loads, speaks the device language, knows its app.</summary>
+/// <summary>The game starts, saves and loads, speaks the device language, knows its app.</summary>
 public class StartTests
 {
     [Fact]

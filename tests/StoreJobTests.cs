@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>Issue 5: prices, purchases the stand-in store leaves unpaid, settings.</summary>
+/// <summary>Prices, purchases the stand-in store leaves unpaid, settings.</summary>
 public class StoreJobTests
 {
     const string Progress = "{\"CurrLevel\":2,\"ArchLevels\":[1]}";
@@ -43,7 +43,7 @@ public class StoreJobTests
     }
 }
 
-/// <summary>Issue 5 in process: restoring and a purchase that succeed (test only), the settings' buttons.</summary>
+/// <summary>In process: restoring and a purchase that succeed (test only), the settings' buttons.</summary>
 [Collection("game")]
 public class PurchaseTests
 {

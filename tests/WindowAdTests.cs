@@ -47,7 +47,7 @@ public sealed class AdServerProcess : IDisposable
     public void Dispose() => process.Kill();
 }
 
-/// <summary>Issue 7: the window ad is fetched, downloaded, kept, shown and reported.</summary>
+/// <summary>The window ad is fetched, downloaded, kept, shown and reported.</summary>
 public class WindowAdTests
 {
     const string Level29Done = "{\"CurrLevel\":30,\"ArchLevels\":[1,2,3,4,5,6,7,8,9,10,11,12,13,14,15,16,17,18,19,20,21,22,23,24,25,26,27,28,29]}";
